@@ -1,0 +1,82 @@
+using PrisaLio.DAL;
+using System.Collections;
+using System.Data;
+
+namespace PrisaLio
+{
+    public class BLLTeam
+    {
+        /// <summary>
+        /// 查询班组
+        /// </summary>
+        public DataTable QueryTeamList(string projectID, string projectSubContractorID)
+        {
+            DataTable dt = dALTeam.QueryTeamList(projectID, projectSubContractorID);
+            return dt;
+        }
+
+        /// <summary>
+        /// 查询数据
+        /// </summary>
+        public DataTable QueryOneTeam(string id)
+        {
+            return dALTeam.QueryOneTeam(id);
+        }
+
+        /// <summary>
+        /// 新增、修改班组
+        /// </summary>
+        public int EditBaseTeam(string json)
+        {
+            MTeam m = APJson.JsonToModel<MTeam>(json);
+            bool isSussess = false;
+            //没有id,新增
+            if (m.ID == null || string.IsNullOrEmpty(m.ID.ToString()))
+            {
+                isSussess = dALTeam.AddBaseTeam(m);
+            }
+            else
+            {
+                isSussess = dALTeam.UpdateBaseTeam(m);
+            }
+
+            return isSussess ? 1 : 0;
+        }
+        /// <summary>
+        /// 删除
+        /// </summary>
+        public int DeleteBaseTeam(string id)
+        {
+            return dALTeam.DeleteBaseTeam(id) ? 1 : 0;
+        }
+
+
+        /// <summary>
+        /// 查询下拉列表
+        /// </summary>
+        public DataTable QueryTeamListSelect()
+        {
+            return dALTeam.QueryTeamListSelect();
+        }
+
+        public Hashtable QueryTeamListSelectToHashtable()
+        {
+            DataTable dt = dALTeam.QueryTeamListSelectByImport();
+            Hashtable ht = new Hashtable();
+            if (dt!=null && dt.Rows.Count>0)
+            {
+                foreach (DataRow dr in dt.Rows)
+                {
+                    ht[dr["Name"].ToString()] = dr["ID"].ToString();
+                }
+            }
+            return ht;
+        }
+
+        public DataTable QueryCorpTypebyTeamID(string id)
+        {
+           return dALTeam.GetCorpTypeByTEAM(id);
+        }
+        DALTeam dALTeam = new DALTeam();
+    }
+}

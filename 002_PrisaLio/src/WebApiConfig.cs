@@ -1,0 +1,21 @@
+/*
+ * Routes Web API calls as api/{controller}/{id}, with the id optional.
+ */
+using System.Web;
+using System.Web.Http;
+
+namespace PrisaLio
+{
+    public static class WebApiConfig
+    {
+        public static void Register(HttpConfiguration config)
+        {
+            config.Routes.MapHttpRoute(
+                name: "DefaultApi",
+                routeTemplate: "api/{controller}/{id}",
+                defaults: new { id = RouteParameter.Optional }
+            );
+
+        }
+    }
+}

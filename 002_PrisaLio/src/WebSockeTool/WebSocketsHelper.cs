@@ -1,0 +1,143 @@
+/*
+ * Runs a SuperWebSocket server on one port and keeps the open sessions in a table keyed by session
+ * ID, so text can be pushed to every open page. The constructor configures the server, wiring its
+ * connect, close and message handlers, and then starts it. Connect adds an entry and close removes
+ * it, so SendAllUser reaches only the sessions open at that moment.
+ */
+using SuperSocket.SocketBase;
+using SuperSocket.SocketBase.Config;
+using SuperWebSocket;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace WebSockeTool
+{
+    public class WebSocketsHelper
+    {
+        /// <summary>
+        /// Keyed by SessionID with UserSesson values; filled in NewSessionConnected and emptied in
+        /// SessionClosed.
+        /// </summary>
+        public Hashtable Users;
+        /// <summary>
+        /// The WebSocket server manage component.
+        /// </summary>
+        protected WebSocketServer WebSocketServer { get; private set; }
+
+
+        /// <summary>
+        /// Setup must run before StartServer, because Setup assigns the WebSocketServer property
+        /// that StartServer uses.
+        /// </summary>
+        public WebSocketsHelper(int port)
+        {
+            try
+            {
+                Users = new Hashtable();
+                Setup(port);
+                StartServer();
+            }
+            catch (Exception)
+            {
+
+            }
+        }
+        /// <summary>
+        /// Handlers are attached before the server's own Setup is called, and the caller's
+        /// configurator fills the ServerConfig before it is passed in; the root config turns off
+        /// the performance data collector.
+        /// </summary>
+        public void Setup1(WebSocketServer websocketServer, Action<ServerConfig> configurator)
+        {
+            var rootConfig = new RootConfig()
+            {
+                DisablePerformanceDataCollector = true
+            };
+
+            websocketServer.NewSessionConnected += new SuperSocket.SocketBase.SessionHandler<SuperWebSocket.WebSocketSession>(NewSessionConnected);
+            websocketServer.SessionClosed += new SessionHandler<WebSocketSession, CloseReason>(SessionClosed);
+            websocketServer.NewMessageReceived += new SessionHandler<WebSocketSession, string>(NewMessageReceived);
+            var serverConfig = new ServerConfig();
+            configurator(serverConfig);
+
+
+            websocketServer.Setup(rootConfig, serverConfig);
+
+            WebSocketServer = websocketServer;
+        }
+        /// <summary>
+        /// Listens on all addresses at the given port, with at most 100 connections and a request
+        /// length limit of 100000.
+        /// </summary>
+        public void Setup(int port)
+        {
+            Setup1(new WebSocketServer()
+            , c1 =>
+            {
+                c1.Port = port;
+                c1.Ip = "Any";
+                c1.MaxConnectionNumber = 100;
+                c1.MaxRequestLength = 100000;
+                c1.Name = "SuperWebSocket ServerImg";
+            });
+        }
+
+        protected void NewMessageReceived(WebSocketSession session, string e)
+        {
+
+        }
+        public void SendAllUser(string value)
+        {
+            try
+            {
+                foreach (UserSesson v in Users.Values)
+                {
+                    v.Session.Send(value);
+                }
+            }
+            catch
+            {
+
+            }
+        }
+        public void StartServer()
+        {
+            WebSocketServer.Start();
+        }
+        public void StopServer()
+        {  
+            WebSocketServer.Stop();
+        }
+        private void NewSessionConnected(WebSocketSession session)
+        {
+            UserSesson newuser = default(UserSesson);
+            newuser.SessonID = session.SessionID;
+            // Every session gets the same UserID, so only SessonID tells the entries apart.
+            newuser.UserID =  "1";
+            newuser.Session = session;
+            Users[newuser.SessonID] = newuser;
+        }
+        private void SessionClosed(WebSocketSession session, CloseReason reason)
+        {
+            Users.Remove(session.SessionID);
+        }
+
+        /// <summary>
+        /// Builds the text by plain concatenation: index "1", cmd "a" and value "b" give
+        /// {"index":"1","cmd":"a","value":"b"}, the form callers pass to SendAllUser.
+        /// </summary>
+        public string BuildStrToSend(string index, string cmd,  string value)
+        {
+            Hashtable ht = new Hashtable();
+            ht["index"] = index;
+            ht["cmd"] = cmd;
+            ht["value"] = value;
+            string str = "{\"index\":\"" + index + "\",\"cmd\":\"" + cmd + "\",\"value\":\"" + value + "\"}";
+            return str;
+        }
+
+
+    }
+
+}
