@@ -1,6 +1,4 @@
 using PrisaLio.BLL;
-using APCommonConfigHandle;
-using POHttpHelper;
 using System.Web;
 
 namespace PrisaLio.API

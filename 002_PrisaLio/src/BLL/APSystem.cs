@@ -1,5 +1,4 @@
 using RalnonoSystem;
-using APCommonConfigHandle;
 using System;
 using System.Collections;
 using System.Reflection;

@@ -1,7 +1,6 @@
 using PrisaLio.API;
 using PrisaLio.API.UploadTask;
 using PrisaLio.BLL;
-using APCommonConfigHandle;
 using System.Collections.Generic;
 using WebSockeTool;
 

@@ -4,8 +4,6 @@ using System.Data;
 using System.Web;
 using System.Web.Mvc;
 using System.Web.Routing;
-using APCommonConfigHandle;
-using PrisaLio.Models;
 
 namespace PrisaLio.Controllers
 {

@@ -1,5 +1,4 @@
 using PrisaLio.BLL;
-using PrisaLio.BLL.System;
 using PrisaLio.Controllers;
 using System.Collections;
 using System.Data;

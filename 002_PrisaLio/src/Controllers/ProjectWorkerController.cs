@@ -1,8 +1,5 @@
 using PrisaLio.BLL;
-using PrisaLio.BLL.Models;
-using PrisaLio.BLL.System;
 using PrisaLio.Controllers;
-using PrisaLio.Models;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -21,7 +18,7 @@ namespace PrisaLio.Controllers
     {
         BLLProjectWorker bLLProjectWorker = new BLLProjectWorker();
         BLLCurrencyList bLLCurrencyList = new BLLCurrencyList();
-        BLL.BLLTeam bllteam = new BLLTeam();
+        BLLTeam bllteam = new BLLTeam();
         public void ajax()
         {
             MethodInvoke.MInvoke(this, DataHandle.ToString(Session["UserID"], ""), Request["method"]);

@@ -1,4 +1,3 @@
-using PrisaLio.Model.MyModel;
 using System;
 using System.Collections;
 using System.Data;

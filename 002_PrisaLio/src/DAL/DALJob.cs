@@ -1,4 +1,3 @@
-using PrisaLio.Model.MyModel;
 using System.Data;
 using System.Data.SqlClient;
 using System.Linq;

@@ -1,4 +1,3 @@
-using PrisaLio.Common;
 using System;
 using System.Collections.Generic;
 using System.Data;

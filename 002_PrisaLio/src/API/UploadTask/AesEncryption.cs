@@ -28,7 +28,7 @@ namespace PrisaLio.API.UploadTask
             byte[] key = System.Text.Encoding.UTF8.GetBytes(strKey);
             byte[] iv = GetIVValueByKey(key); //CBC模式下需要用到
 
-            using (var rijndaelManaged = new RijndaelManaged { Key = key ,IV= iv, KeySize=128, BlockSize=128, Mode=CipherMode.ECB, Padding=PaddingMode.PKCS7})
+            using (var rijndaelManaged = new RijndaelManaged { Key = key ,IV= iv, KeySize=128, BlockSize=128, Mode=mode, Padding=padding})
             using (var cryptoTransform = rijndaelManaged.CreateEncryptor(key, iv))
             {
                 byte[] bytes = System.Text.Encoding.UTF8.GetBytes(plainText);

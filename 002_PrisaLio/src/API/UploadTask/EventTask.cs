@@ -1,6 +1,5 @@
 using PrisaLio.API.Model;
 using PrisaLio.API.UploadTask;
-using PrisaLio.APP_Utility;
 using PrisaLio.DAL;
 using System;
 using System.Collections;

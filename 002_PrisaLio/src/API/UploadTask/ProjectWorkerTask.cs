@@ -2,8 +2,6 @@ using PrisaLio;
 using PrisaLio.API;
 using PrisaLio.API.Model;
 using PrisaLio.API.UploadTask;
-using PrisaLio.APP_Utility;
-using PrisaLio.Config;
 using PrisaLio.DAL;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
