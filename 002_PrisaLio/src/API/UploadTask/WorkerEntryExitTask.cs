@@ -70,12 +70,12 @@ namespace PrisaLio.API.UploadTask
                     }
 
                     clinWorkerEntryExit.projectNo = item["projectCode"].ToString();
-                    clinWorkerEntryExit.teamNo = item["teamSysNo"].ToString();
+                    if (string.IsNullOrEmpty(clinWorkerEntryExit.teamNo)) clinWorkerEntryExit.teamNo = item["teamSysNo"].ToString();
                     clinWorkerEntryExit.sourceAreaCode = item["sourceAreaCode"].ToString();
                     clinWorkerEntryExit.idCardType = item["idCardType"].ToString();
                     clinWorkerEntryExit.idCardNumber = AesEncryption.EncryptToJavaAes(item["PersonCode"].ToString(), AccountInformation.GetAppsecret());
                     clinWorkerEntryExit.date = DateTime.Now.ToString("yyyy-MM-dd");
-                    int type = DataHandle.ToInt(item["IsWEE"]);
+                    int type = DataHandle.ToInt(item["IsWEE"]) == 1 ? 1 : 2;//IsWEE 1进场 0出场
                     clinWorkerEntryExit.type = type;
                     string result = ExecuteUpload.Upload(APJson.Encode(clinWorkerEntryExit), ApiInterfaceName.GetWorkerEntryExitAdd());
                     if (result != "")

@@ -1,0 +1,1 @@
+<%@ Application Inherits="PrisaLio.MvcApplication" Language="C#" %>
