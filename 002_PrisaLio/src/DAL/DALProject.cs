@@ -50,7 +50,7 @@ namespace PrisaLio.DAL
             parameters[1].Value = model.contractorCorpName;
             parameters[2].Value = model.name;
             parameters[3].Value = model.category;
-            parameters[4].Value = model.sourceAreaCode;
+            parameters[4].Value = model.areaCode;
             parameters[5].Value = model.prjStatus;
             parameters[6].Value = model.address;
             parameters[7].Value = model.prjSize;
@@ -85,7 +85,7 @@ namespace PrisaLio.DAL
             parameters[1].Value = model.contractorCorpName;
             parameters[2].Value = model.name;
             parameters[3].Value = model.category;
-            parameters[4].Value = model.sourceAreaCode;
+            parameters[4].Value = model.areaCode;
             parameters[5].Value = model.prjStatus;
             parameters[6].Value = model.address;
             parameters[7].Value = model.prjSize;
