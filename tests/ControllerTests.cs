@@ -46,7 +46,7 @@ namespace PrisaLio.Tests
         static string NewProject(string name)
         {
             Assert.Equal("1", Ajax(new ProjectController(), "EditBaseProject", "data",
-                Data(new { name = name, category = "01", prjStatus = "003", contractorCorpCode = "C1", contractorCorpName = "Main", sourceAreaCode = "610100", address = "A", prjSize = "", propertyNum = "", functionNum = "", startDate = "2020-01-01", completeDate = "" })));
+                Data(new { name = name, category = "01", prjStatus = "003", contractorCorpCode = "C1", contractorCorpName = "Main", areaCode = "610102", sourceAreaCode = "610100", address = "A", prjSize = "", propertyNum = "", functionNum = "", startDate = "2020-01-01", completeDate = "" })));
             return Row(new ProjectController(), "QueryProjectBaseList", "name", name)["ID"].ToString();
         }
 
@@ -92,6 +92,7 @@ namespace PrisaLio.Tests
             Assert.Equal("在建", Row(c, "QueryProjectBaseList", "ID", id)["prjStatus"]);
             var one = One(Ajax(c, "QueryOneProject", "id", id));
             Assert.Equal("003", one["prjStatus"]);
+            Assert.Equal("610102", one["areaCode"]);
             one["prjStatus"] = "004";
             one.Remove("corpID");
             Assert.Equal("1", Ajax(c, "EditBaseProject", "data", Data(one)));

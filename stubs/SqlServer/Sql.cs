@@ -31,7 +31,7 @@ namespace SqlServerStub
         List<SqliteParameter> P = new List<SqliteParameter>();
         int depth;
         static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
-        static readonly HashSet<string> Starts = Set("SELECT INSERT UPDATE DELETE DROP CREATE ALTER IF ELSE SET DECLARE EXEC EXECUTE RETURN BEGIN END PRINT TRUNCATE USE COMMIT ROLLBACK");
+        static readonly HashSet<string> Starts = Set("SELECT INSERT UPDATE DELETE DROP CREATE ALTER IF ELSE SET DECLARE EXEC EXECUTE RETURN BEGIN END PRINT USE");
         static readonly HashSet<string> JoinW = Set("JOIN INNER LEFT RIGHT FULL CROSS");
         static readonly HashSet<string> FromEnd = Set("WHERE GROUP ORDER HAVING UNION EXCEPT INTERSECT LIMIT");
         static HashSet<string> Set(string s) { return new HashSet<string>(s.Split(' '), StringComparer.OrdinalIgnoreCase); }
@@ -141,7 +141,7 @@ namespace SqlServerStub
                 if (i < t.Count && W(t[i], "ELSE")) { i++; s.Else = ParseOne(t, ref i); }
                 return s;
             }
-            if (W(t[i], "BEGIN") && !W(At(t, i + 1), "TRAN") && !W(At(t, i + 1), "TRANSACTION"))
+            if (W(t[i], "BEGIN"))
             {
                 i++; s.Block = ParseList(t, ref i, true);
                 if (i >= t.Count) throw new SqlErr("Incorrect syntax: BEGIN without END.");
@@ -229,8 +229,6 @@ namespace SqlServerStub
                     return null;
                 case "RETURN": return t.Count > 1 ? Convert.ToInt32(Scalar(t.Skip(1).ToList()) ?? 0, Inv) : 0;
                 case "EXEC": case "EXECUTE": ExecStmt(t); return null;
-                case "TRUNCATE": return Generic(new List<N> { Raw("DELETE FROM") }.Concat(t.Skip(2)).ToList(), "DELETE");
-                case "BEGIN": case "COMMIT": case "ROLLBACK": Sql(k0); Emit(new Res()); return null;
                 case "CREATE":
                 case "ALTER":
                     if (k1 == "PROC" || k1 == "PROCEDURE") { CreateProc(t, k0 == "ALTER"); return null; }
@@ -481,13 +479,7 @@ namespace SqlServerStub
                     else { l.Add(n); l.Add(new N('g', "(") { Sp = nx.Sp, Kids = kids }); }
                     i++; continue;
                 }
-                if (W(n, "WITH") && nx != null && nx.K == 'g' && nx.Kids.Any(k => W(k, "NOLOCK"))) { i++; continue; }
-                if (n.K == 'v' && n.T.StartsWith("@@"))
-                {
-                    string u = n.T.ToUpperInvariant();
-                    l.Add(new N('r', u == "@@IDENTITY" ? "last_insert_rowid()" : u == "@@ROWCOUNT" ? "changes()" : u == "@@VERSION" ? "'SQLite ' || sqlite_version()" : "0") { Sp = n.Sp });
-                    continue;
-                }
+                if (n.K == 'v' && n.T.ToUpperInvariant() == "@@IDENTITY") { l.Add(new N('r', "last_insert_rowid()") { Sp = n.Sp }); continue; }
                 l.Add(n);
             }
             // TOP n -> LIMIT n at the end of this level
@@ -512,8 +504,6 @@ namespace SqlServerStub
             return n.K == 's' || (n.K == 'v' && V.TryGetValue(n.T.ToLowerInvariant(), out v) && v is string);
         }
 
-        static readonly Dictionary<string, string> Renamed = new Dictionary<string, string> { { "ISNULL", "ifnull" }, { "LEN", "length" }, { "SUBSTRING", "substr" } };
-        static readonly Dictionary<string, string> Units = new Dictionary<string, string> { { "DAY", "%Y-%m-%d|1" }, { "DD", "%Y-%m-%d|1" }, { "HOUR", "%Y-%m-%d %H:00:00|24" }, { "MINUTE", "%Y-%m-%d %H:%M:00|1440" }, { "SECOND", "%Y-%m-%d %H:%M:%S|86400" } };
         const string Now = "strftime('%Y-%m-%d %H:%M:%f','now','localtime')";
 
         // a call f(args) whose arguments are already rewritten; null when f needs no change
@@ -526,16 +516,13 @@ namespace SqlServerStub
                 foreach (var p in parts) { if (p is string) l.Add(Raw((string)p)); else l.Add(G((List<N>)p)); }
                 return G(l);
             };
-            string r;
-            if (Renamed.TryGetValue(f, out r)) return g(new object[] { r, a });
             switch (f)
             {
                 case "GETDATE": return Raw(Now);
                 case "SCOPE_IDENTITY": return Raw("last_insert_rowid()");
-                case "DATEDIFF": // whole days (hours, minutes, seconds) between the truncated times
-                    if (!Units.TryGetValue(U(args[0], 0), out r)) throw new SqlErr("Unsupported DATEDIFF part.");
-                    var u = r.Split('|');
-                    return g(new object[] { "CAST(round((julianday(strftime('" + u[0] + "',", args[2], "))-julianday(strftime('" + u[0] + "',", args[1], ")))*" + u[1] + ") AS INTEGER)" });
+                case "DATEDIFF": // day boundaries crossed
+                    if (U(args[0], 0) != "DAY" && U(args[0], 0) != "DD") throw new SqlErr("Only DATEDIFF(day, ...) is supported.");
+                    return g(new object[] { "CAST(julianday(date(", args[2], "))-julianday(date(", args[1], ")) AS INTEGER)" });
                 case "CONVERT":
                     {
                         string ty = U(args[0], 0); var x = args[1];
@@ -546,17 +533,7 @@ namespace SqlServerStub
                             if (lg != null && lg.Kids.Count == 1 && lg.Kids[0].K == 'n') len = Math.Min(len, int.Parse(lg.Kids[0].T, Inv));
                             return g(new object[] { "substr(CAST(", x, "AS TEXT),1," + len + ")" });
                         }
-                        if (ty.Contains("DATE")) return ty == "DATE" ? g(new object[] { "date(", x, ")" }) : G(x);
-                        return g(new object[] { "CAST(", x, ty.EndsWith("INT") || ty == "BIT" ? "AS INTEGER)" : "AS REAL)" });
-                    }
-                case "CAST":
-                    {
-                        int k = a.FindLastIndex(n => W(n, "AS"));
-                        if (k < 0) return null;
-                        string ty = U(a, k + 1); var x = a.Take(k).ToList();
-                        if (ty.Contains("DATE")) return ty == "DATE" ? g(new object[] { "date(", x, ")" }) : G(x);
-                        if (a.Skip(k).Any(n => n.K == 'g' && n.Kids.Any(m => W(m, "MAX")))) return g(new object[] { "CAST(", x, "AS TEXT)" });
-                        return null;
+                        return ty.Contains("DATE") ? G(x) : g(new object[] { "CAST(", x, "AS " + (ty.EndsWith("INT") || ty == "BIT" ? "INTEGER)" : "REAL)") });
                     }
                 case "OBJECT_ID":
                     {
