@@ -36,14 +36,18 @@ standin() {
 }
 
 start() {
-  mkdir -p "$RUN"
+  mkdir -p "$RUN" "$WEB/Img/EmpPhoto" "$WEB/App_Data/EmpImg"
   local fresh=0
   [ -f "$RUN/acs.db" ] || fresh=1
   standin SqlServer --port 1433 --db "$RUN/acs.db"
   [ $fresh = 0 ] || mono stubs/SqlServer/bin/SqlServer.exe --script "$WEB/App_Data/schema.sql" --port 1433
   standin Platform --port 8019 --data "$RUN/platform.log"
-  pkill -f fastcgi-mono-server4 || true
-  (cd "$WEB" && nohup fastcgi-mono-server4 /applications=/:"$WEB"/ /socket=tcp:127.0.0.1:9000 >"$RUN/fastcgi.log" 2>&1 &)
+  pkill -f fastcgi-mono-server4.exe || true
+  # The host runs from a copy whose config keeps the legacy unhandled-exception policy: Mono's OleDb
+  # is not implemented, and its finalizer would otherwise end the process after an Excel import.
+  cp /usr/lib/mono/4.5/fastcgi-mono-server4.exe "$RUN/"
+  printf '<configuration><dllmap dll="fpm_helper" target="libfpm_helper.so"/><runtime><legacyUnhandledExceptionPolicy enabled="1"/></runtime></configuration>\n' >"$RUN/fastcgi-mono-server4.exe.config"
+  (cd "$WEB" && nohup mono "$RUN/fastcgi-mono-server4.exe" /applications=/:"$WEB"/ /socket=tcp:127.0.0.1:9000 >"$RUN/fastcgi.log" 2>&1 &)
   cat >"$RUN/nginx.conf" <<EOF
 pid $RUN/nginx.pid;
 error_log $RUN/nginx-error.log;
@@ -64,7 +68,7 @@ http {
 EOF
   [ -f "$RUN/nginx.pid" ] && kill "$(cat "$RUN/nginx.pid")" 2>/dev/null && sleep 0.5 || true
   nginx -c "$RUN/nginx.conf"
-  for _ in $(seq 120); do curl -s -o /dev/null http://127.0.0.1:8080/ && break; sleep 1; done
+  for _ in $(seq 120); do curl -sf -o /dev/null http://127.0.0.1:8080/ && break; sleep 1; done
   echo "PrisaLio: http://127.0.0.1:8080/ (logs in $RUN)"
 }
 

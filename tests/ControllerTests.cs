@@ -158,12 +158,14 @@ namespace PrisaLio.Tests
             var w = new Hashtable { { "TeamID", team }, { "isTeamLeader", "0" }, { "idCardType", "01" }, { "workType", "010" }, { "workRole", "20" },
                 { "politicsType", "01" }, { "cultureLevelType", "01" }, { "grantOrg", "PSB" }, { "PersonCode", "610100199001011234" }, { "CardNo", "12345" },
                 { "Note4", "汉" }, { "Home", "Xi'an" }, { "Sex", "0" }, { "ACCESSID", "1" }, { "DeptID", "0" }, { "JobID", "0" }, { "EmployeeCode", name },
-                { "EmployeeName", name }, { "Phone", "13800000000" }, { "Birthday", "1990-01-01" }, { "IsWEE", "1" }, { "QRCode", "" }, { "manageType", "" }, { "base64img", "" } };
+                { "EmployeeName", name }, { "Phone", "13800000000" }, { "Birthday", "1990-01-01" }, { "IsWEE", "1" }, { "QRCode", "" }, { "manageType", "" },
+                { "base64img", "data:image/png;base64,iVBORw0KGgoAAAANSUhEUgAAAAQAAAAECAIAAAAmkwkpAAAAEElEQVR4nGP4z8AARwzEcQCukw/x0F8jngAAAABJRU5ErkJggg==" } };
             Assert.Equal("1", Ajax(c, "EditBaseProjectWorker", "data", Data(w)));
             var row = Row(c, "QueryProjectWorkerBaseList", "EmployeeName", name, "ProjectID", project, "key", name);
             Assert.Equal("入场", row["IsWEEValue"]);
             var one = One(Ajax(c, "QueryOneProjectWorker", "data", Data(new { id = row["ID"] })));
             Assert.Equal("1990-01-01", one["Birthday"]);
+            Assert.StartsWith("iVBORw0KGgo", one["headImage"].ToString());
             w["ID"] = row["ID"]; w["EmpID"] = row["EmpID"]; w["Home"] = "Beijing";
             Assert.Equal("1", Ajax(c, "EditBaseProjectWorker", "data", Data(w)));
             Assert.Equal("Beijing", One(Ajax(c, "QueryOneProjectWorker", "data", Data(new { id = row["ID"] })))["Home"]);

@@ -64,6 +64,8 @@ namespace PrisaLio.Tests
             var load = StandIn.Run("SqlServer", "--script \"" + schema + "\" --port 11433", true);
             if (load.ExitCode != 0) throw new InvalidOperationException(load.StandardError.ReadToEnd());
             CheckDataTable.Start();
+            Directory.CreateDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Img", "EmpPhoto"));
+            Directory.CreateDirectory("EmpImg");
             BLL.BLLUploadLog.LoadWebSocketsHelper();
         }
 

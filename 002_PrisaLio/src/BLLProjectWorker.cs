@@ -10,16 +10,16 @@ namespace PrisaLio
 {
     public class BLLProjectWorker
     {
-        private string EmpPhotoUrl1 = AppDomain.CurrentDomain.BaseDirectory + "Img\\EmpPhoto\\1.png";
-        private string EmpPhotoUrl = AppDomain.CurrentDomain.BaseDirectory + "Img\\EmpPhoto\\{0}.png";
-        private string EmpPhotoUrl2 = AppDomain.CurrentDomain.BaseDirectory + "Img\\EmpPhoto\\{0}.png";
+        private string EmpPhotoUrl1 = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Img", "EmpPhoto", "1.png");
+        private string EmpPhotoUrl = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Img", "EmpPhoto", "{0}.png");
+        private string EmpPhotoUrl2 = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Img", "EmpPhoto", "{0}.png");
         public BLLProjectWorker()
         {
             string EmpImg = ConfigurationManager.ConnectionStrings["EmpImg"].ToString();
             if (!string.IsNullOrEmpty(EmpImg))
             {
-                EmpPhotoUrl = EmpImg + "\\{0}";
-                EmpPhotoUrl2 = EmpImg + "\\{0}.png";
+                EmpPhotoUrl = Path.Combine(EmpImg, "{0}");
+                EmpPhotoUrl2 = Path.Combine(EmpImg, "{0}.png");
             }
         }
 

@@ -495,6 +495,23 @@ namespace SqlServerStub
             // string + string -> ||
             for (int i = 1; i + 1 < l.Count; i++)
                 if (Op(l[i], "+") && (IsStr(l[i - 1]) || IsStr(l[i + 1]))) l[i] = new N('r', "||") { Sp = l[i].Sp };
+            // a plain column reference in a select list is named as written, as SQL Server names it
+            for (int i = 0; i < l.Count; i++)
+            {
+                if (!W(l[i], "SELECT")) continue;
+                int s = W(At(l, i + 1), "DISTINCT") ? i + 2 : i + 1, e = s;
+                while (true)
+                {
+                    while (e < l.Count && !Op(l[e], ",") && !(l[e].K == 'w' && (FromEnd.Contains(l[e].T) || W(l[e], "FROM") || W(l[e], "INTO")))) e++;
+                    bool one = e - s == 1, dotted = e - s == 3 && Op(l[s + 1], ".");
+                    var last = l[e - 1];
+                    if ((one || dotted) && (last.K == 'w' || last.K == 'q') && (one || l[s].K == 'w' || l[s].K == 'q'))
+                    { l.Insert(e, Raw("AS \"" + last.T.Replace("\"", "\"\"") + "\"")); l[e].Sp = true; e++; }
+                    if (e >= l.Count || !Op(l[e], ",")) break;
+                    s = ++e;
+                }
+                i = e;
+            }
             return Joins(l);
         }
 
