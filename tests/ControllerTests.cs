@@ -89,6 +89,7 @@ namespace PrisaLio.Tests
             var name = "Prj" + U();
             var id = NewProject(name);
             var c = new ProjectController();
+            Assert.Equal("0", Ajax(c, "EditBaseProject", "data", ""));
             Assert.Equal("在建", Row(c, "QueryProjectBaseList", "ID", id)["prjStatus"]);
             var one = One(Ajax(c, "QueryOneProject", "id", id));
             Assert.Equal("003", one["prjStatus"]);
@@ -160,6 +161,9 @@ namespace PrisaLio.Tests
                 { "Note4", "汉" }, { "Home", "Xi'an" }, { "Sex", "0" }, { "ACCESSID", "1" }, { "DeptID", "0" }, { "JobID", "0" }, { "EmployeeCode", name },
                 { "EmployeeName", name }, { "Phone", "13800000000" }, { "Birthday", "1990-01-01" }, { "IsWEE", "1" }, { "QRCode", "" }, { "manageType", "" },
                 { "base64img", "data:image/png;base64,iVBORw0KGgoAAAANSUhEUgAAAAQAAAAECAIAAAAmkwkpAAAAEElEQVR4nGP4z8AARwzEcQCukw/x0F8jngAAAABJRU5ErkJggg==" } };
+            w["CardNo"] = "";
+            Assert.Equal("0", Ajax(c, "EditBaseProjectWorker", "data", Data(w)));
+            w["CardNo"] = "12345";
             Assert.Equal("1", Ajax(c, "EditBaseProjectWorker", "data", Data(w)));
             var row = Row(c, "QueryProjectWorkerBaseList", "EmployeeName", name, "ProjectID", project, "key", name);
             Assert.Equal("入场", row["IsWEEValue"]);
