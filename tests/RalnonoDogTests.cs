@@ -12,14 +12,14 @@ namespace PrisaLio.Tests
         public void RegistrationCodeDependsOnEveryInputOnly()
         {
             var m = new Algorithm();
-            string code = m.Encrypt("10.0.0.1", "10.0.0.2", "Project", "CPU-1234");
+            string code = m.Encrypt("127.0.0.1", "127.0.0.2", "Project", "CPU-1234");
             Assert.Matches("^[0-9A-F]{4}-[0-9A-F]{4}-[0-9A-F]{4}-[0-9A-F]{4}$", code);
-            Assert.Equal(code, new Algorithm().Encrypt("10.0.0.1", "10.0.0.2", "Project", "CPU-1234"));
-            Assert.Equal(code, m.Encrypt("10.0.0.1", "10.0.0.2", "Project", "CPU-1234"));
-            Assert.NotEqual(code, m.Encrypt("10.0.0.9", "10.0.0.2", "Project", "CPU-1234"));
-            Assert.NotEqual(code, m.Encrypt("10.0.0.1", "10.0.0.9", "Project", "CPU-1234"));
-            Assert.NotEqual(code, m.Encrypt("10.0.0.1", "10.0.0.2", "Projecu", "CPU-1234"));
-            Assert.NotEqual(code, m.Encrypt("10.0.0.1", "10.0.0.2", "Project", "CPU-1235"));
+            Assert.Equal(code, new Algorithm().Encrypt("127.0.0.1", "127.0.0.2", "Project", "CPU-1234"));
+            Assert.Equal(code, m.Encrypt("127.0.0.1", "127.0.0.2", "Project", "CPU-1234"));
+            Assert.NotEqual(code, m.Encrypt("127.0.0.9", "127.0.0.2", "Project", "CPU-1234"));
+            Assert.NotEqual(code, m.Encrypt("127.0.0.1", "127.0.0.9", "Project", "CPU-1234"));
+            Assert.NotEqual(code, m.Encrypt("127.0.0.1", "127.0.0.2", "Projecu", "CPU-1234"));
+            Assert.NotEqual(code, m.Encrypt("127.0.0.1", "127.0.0.2", "Project", "CPU-1235"));
         }
 
         [Fact]

@@ -8,7 +8,7 @@ class Program
 {
     static void Main()
     {
-        Console.WriteLine("Registration code: " + new Algorithm().Encrypt("192.168.1.10", "192.168.1.11", "Demo Project", DataEncryption.GetCpuId()));
+        Console.WriteLine("Registration code: " + new Algorithm().Encrypt("127.0.0.10", "127.0.0.11", "Demo Project", DataEncryption.GetCpuId()));
 
         const string key = "0123456789abcdef";
         byte[] plain = Encoding.UTF8.GetBytes("licence page 1");
