@@ -406,7 +406,7 @@ namespace PrisaLio.Controllers
                         row[key] = 1;
                     ht.Add(ImpCol[key], row[key].ToString().Trim());
                 }
-                ht["Result"] = "";
+                ht["ImportState"] = "";
                 ImpCache.Add(ht);
             }
         }
@@ -422,7 +422,7 @@ namespace PrisaLio.Controllers
                 for (int i = 0; i < ImpCache.Count; i++)
                 {
                     Hashtable ht = (Hashtable)ImpCache[i];
-                    ht["Result"] = "";
+                    ht["ImportState"] = "";
                     ImpCache[i] = ht;
                 }
 

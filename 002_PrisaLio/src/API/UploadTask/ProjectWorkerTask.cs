@@ -500,7 +500,7 @@ namespace PrisaLio.API.UploadTask
                         }
                         else//实名制系统异常!
                         {
-                            dal.SetRequestSerialCode(item["ID"].ToString(), "", "", 0);
+                            dal.SetRequestSerialCode2(item["ID"].ToString(), "", "", 0);
                         }
                     }
                 }
