@@ -1,6 +1,10 @@
 using System;
 using System.Collections;
+using System.Data;
+using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Threading;
 using System.Web.Mvc;
 using PrisaLio.Controllers;
 using Xunit;
@@ -179,6 +183,44 @@ namespace PrisaLio.Tests
             DAL.SQLHelper.ExecuteSql("UPDATE QProjectWorker SET WEEstate=1 WHERE ID=" + row["ID"], null); // exit uploaded
             Assert.Equal("1", Ajax(c, "DeleteBaseProjectWorker", "id", row["EmpID"].ToString()));
             Assert.Null(Row(c, "QueryProjectWorkerBaseList", "ID", row["ID"].ToString(), "key", name));
+        }
+
+        [Fact]
+        public void WorkerImportAddsGoodRowsAndMarksBadOnes()
+        {
+            var corp = "ICorp" + U();
+            var team = "IT" + U();
+            var project = NewProject("IPrj" + U());
+            Assert.Equal("1", Ajax(new TeamController(), "EditBaseTeam", "data", Data(new { ProjectID = project, ProjectSubContractorID = NewSub(project, NewCorp(corp)), teamName = team })));
+            Assert.Equal(corp, new DAL.DALTeam().QueryTeamListSelectByImport().Rows.Cast<System.Data.DataRow>().Single(r => r["Name"].ToString() == team)["corpName"]);
+
+            // the sheet as the OLE DB reader hands it on, with a column the import does not know
+            var photos = Path.Combine(Path.GetTempPath(), "prisalio-photos-" + U());
+            Directory.CreateDirectory(photos);
+            var sheet = new DataTable();
+            var heads = new[] { "工号", "姓名", "性别", "卡号", "电话", "身份证件", "发证机关", "民族", "地址", "生日", "照片路径", "班组", "是否组长", "工人工种", "工人类型", "政治面貌", "文化程度", "是否进场", "备注" };
+            foreach (var h in heads) sheet.Columns.Add(h);
+            var names = new[] { "Bad" + U(), "Good" + U() };
+            for (int i = 0; i < 2; i++)
+            {
+                var card = (7000 + i).ToString() + new Random().Next(100000);
+                File.WriteAllBytes(Path.Combine(photos, card + ".jpg"), Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAQAAAAECAIAAAAmkwkpAAAAEElEQVR4nGP4z8AARwzEcQCukw/x0F8jngAAAABJRU5ErkJggg=="));
+                sheet.Rows.Add(names[i], names[i], "男", card, "13800000000", "610100199001011234", "PSB", "汉", "Xi'an", i == 0 ? "not a date" : "1990-01-01", photos, team, "否", "砌筑工", "建筑工人", "中共党员", "小学", "是", "note");
+            }
+            var c = new ProjectWorkerController();
+            var flags = BindingFlags.NonPublic | BindingFlags.Instance;
+            typeof(ProjectWorkerController).GetMethod("InitDictionary", flags).Invoke(c, null);
+            typeof(ProjectWorkerController).GetMethod("ToArrayList", flags).Invoke(c, new object[] { sheet });
+            Assert.Equal("1", Ajax(c, "ImportEmployee"));
+            Hashtable[] rows = null;
+            for (int t = 0; t < 60 && (rows == null || rows.Any(r => r["ImportState"].ToString() == "")); t++)
+            {
+                Thread.Sleep(500);
+                rows = Rows(Ajax(c, "GetImportEmp", "page", "1", "limit", "10"));
+            }
+            Assert.Equal(new[] { "失败", "成功" }, rows.Select(r => r["ImportState"].ToString()).ToArray());
+            Assert.Null(Row(c, "QueryProjectWorkerBaseList", "EmployeeName", names[0], "key", names[0]));
+            Assert.NotNull(Row(c, "QueryProjectWorkerBaseList", "EmployeeName", names[1], "ProjectID", project, "key", names[1]));
         }
 
         [Fact]

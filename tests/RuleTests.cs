@@ -35,6 +35,7 @@ namespace PrisaLio.Tests
             var cipher = AesEncryption.Encrypt("440101199001011234", "0123456789abcdef", CipherMode.CBC);
             Assert.NotEqual("440101199001011234", cipher);
             Assert.Equal("440101199001011234", AesEncryption.Decrypt(cipher, "0123456789abcdef"));
+            Assert.Equal("440101199001011234", AesEncryption.AesDecrypt(AesEncryption.AesEncrypt("440101199001011234", "secret"), "secret"));
         }
 
         [Fact]

@@ -148,12 +148,18 @@ namespace PrisaLio.Tests
             if (f.EmpID == null)
             {
                 Team();
-                string emp = Guid.NewGuid().ToString();
-                new DALProjectWorker().AddBaseProjectWorker(new MProjectWorker { EmpID = emp, EmployeeCode = "E" + f.Tag, EmployeeName = "Worker " + f.Tag, CardNo = "123456", Sex = "1", PersonCode = "330501199001011234", TeamID = f.TeamID, isTeamLeader = "0", idCardType = "01", workType = "010", workRole = "20", Note4 = "01", Home = "Home 1", Phone = "13800000000", Birthday = "1990-01-01", manageType = "1" });
+                string emp = NewWorker(f.TeamID, "20", "Worker " + f.Tag);
                 Run(typeof(ProjectWorkerTask), "ExecuteTask", "ExecuteTask2", "QueryResult", "QueryResult2");
                 f.EmpID = emp;
             }
             return f.EmpID;
+        }
+
+        static string NewWorker(string team, string role, string name)
+        {
+            string emp = Guid.NewGuid().ToString();
+            new DALProjectWorker().AddBaseProjectWorker(new MProjectWorker { EmpID = emp, EmployeeCode = "E" + name, EmployeeName = name, CardNo = "123456", Sex = "1", PersonCode = "330501199001011234", TeamID = team, isTeamLeader = "0", idCardType = "01", workType = "010", workRole = role, Note4 = "01", Home = "Home 1", Phone = "13800000000", Birthday = "1990-01-01", manageType = "1" });
+            return emp;
         }
 
         [Fact]
@@ -244,11 +250,14 @@ namespace PrisaLio.Tests
         public void EntryAndCardEventAreReported()
         {
             string emp = Worker();
+            string manager = NewWorker(f.TeamID, "10", "Manager " + f.Tag); // a manager enters under the subcontractor's pmCode
+            SQLHelper.ExecuteSql("UPDATE QProjectWorker SET IsFinish=1, requestSerialCode='' WHERE EmpID=@emp", new[] { new SqlParameter("@emp", manager) });
             Run(typeof(WorkerEntryExitTask), "ExecuteTask", "QueryResult");
             string teamSysNo = Row("QTeam", f.TeamID)["teamSysNo"].ToString();
             JObject outcome;
             JObject body = Sent("workerEntryExit", "teamNo", teamSysNo, out outcome);
             Assert.Equal(1, (int)body["type"]);
+            Assert.Equal(1, (int)Sent("workerEntryExit", "teamNo", Row("QProjectSubContractor", f.SubID)["pmCode"].ToString(), out outcome)["type"]);
             Assert.Equal("20", (string)outcome["status"]);
             AssertDone(Row("QProjectWorker", emp, "EmpID"), "WEErequestSerialCode", "WEEstate");
 
@@ -261,6 +270,13 @@ namespace PrisaLio.Tests
             Assert.Equal("02", (string)body["dataList"][0]["direction"]);
             Assert.Equal("20", (string)outcome["status"]);
             AssertDone(Row("TEvent", eventID, "EventID"));
+
+            // a worker whose team has no team number yet: the event waits
+            SQLHelper.ExecuteSql("INSERT INTO QTeam(ProjectID, ProjectSubContractorID, teamName, teamSysNo) VALUES(@p, @s, 'No number', '')", new[] { new SqlParameter("@p", f.ProjectID), new SqlParameter("@s", f.SubID) });
+            string waiting = NewWorker(NewID("QTeam", "teamName", "No number"), "20", "Waiting " + f.Tag);
+            SQLHelper.ExecuteSql("UPDATE QProjectWorker SET WEEstate=1 WHERE EmpID=@emp", new[] { new SqlParameter("@emp", waiting) });
+            SQLHelper.ExecuteSql("INSERT INTO TEvent(EventTime, EmpID, EventType, CardNo) VALUES(@t, @emp, 21, '123456')", new[] { new SqlParameter("@t", time), new SqlParameter("@emp", waiting) });
+            Assert.DoesNotContain(new DALEvent().GetUploadEvent().Rows.Cast<DataRow>(), r => r["EmpID"].ToString() == waiting);
         }
 
         [Fact]
@@ -268,11 +284,14 @@ namespace PrisaLio.Tests
         {
             new DALCorp().AddBaseCorp(new MCorp { corpCode = "R" + f.Tag, corpName = "Retry " + f.Tag, areaCode = "330500", registerDate = "2020-01-02", sourceAreaCode = "330000", corpType = "16" });
             string id = NewID("QCorp", "corpCode", "R" + f.Tag);
-            AccountInformation.Settoken("wrong-token");
+            AccountInformation.Settoken("wrong token&x=1");
             try { Run(typeof(CorpTask), "ExecuteTask"); }
             finally { BLLAccountInformation.LoadData(); }
             DataRow row = Row("QCorp", id);
             Assert.Equal("401", (string)Call("addCorp", "corpCode", "R" + f.Tag)["answer"]["code"]);
+            Assert.Equal("wrong token&x=1", (string)Call("addCorp", "corpCode", "R" + f.Tag)["token"]);
+            Assert.Contains("token不能为空", WebAPIClient.SendRequest(AccountInformation.GetURL() + "form",
+                new List<KeyValuePair<string, string>> { new KeyValuePair<string, string>("token", null) }, "POST"));
             Assert.Equal("", row["requestSerialCode"].ToString());
             Assert.Equal("0", row["IsFinish"].ToString());
             Assert.NotEqual("", row["ReturnMessage"].ToString());

@@ -419,7 +419,7 @@ namespace PrisaLio
             list.Add(new MCurrencyList("610182", "浐灞生态区"));
             list.Add(new MCurrencyList("610183", "国际港务区"));
             list.Add(new MCurrencyList("610184", "航天基地"));
-            list.Add(new MCurrencyList("610482", "大西安文体功能区"));
+            list.Add(new MCurrencyList("610185", "大西安文体功能区"));
             list.Add(new MCurrencyList("610186", "大兴未央区"));
             list.Add(new MCurrencyList("610187", "汉长安城特区"));
             list.Add(new MCurrencyList("610188", "曲江大明宫遗址区"));

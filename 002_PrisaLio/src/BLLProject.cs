@@ -17,8 +17,8 @@ namespace PrisaLio
 
             foreach (DataRow dr in dt.Rows)
             {
-                dr["category"] = htCate[dr["category"].ToString()].ToString();
-                dr["prjStatus"] = htStatus[dr["prjStatus"].ToString()].ToString();
+                dr["category"] = DataHandle.ToString(htCate[dr["category"].ToString()], "");
+                dr["prjStatus"] = DataHandle.ToString(htStatus[dr["prjStatus"].ToString()], "");
             }
 
             return dt;

@@ -267,8 +267,14 @@ namespace PrisaLio
                         continue;
                     }
 
-                    bean.Birthday = DateTime.Parse(bean.Birthday).ToString("yyyy-MM-dd") + " 00:00:00";
-                    string url = DataHandle.ToString(item["headImage"], "") + "\\" + bean.CardNo + ".jpg";
+                    DateTime birthday;
+                    if (!DateTime.TryParse(bean.Birthday, out birthday))
+                    {
+                        item["ImportState"] = "失败";
+                        continue;
+                    }
+                    bean.Birthday = birthday.ToString("yyyy-MM-dd") + " 00:00:00";
+                    string url = Path.Combine(DataHandle.ToString(item["headImage"], ""), bean.CardNo + ".jpg");
                     string strBase64 = ImgHandle.GetEmployeePhotoBase64(url);
                     if (strBase64 == "")
                     {

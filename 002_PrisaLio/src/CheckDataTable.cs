@@ -65,15 +65,16 @@ namespace PrisaLio
                 TsqlCantDelete,sqlModeify
             };
             lstSqlText.Add(sqlProjectWroker2);
-            try
+            foreach (string sqlText in lstSqlText)
             {
-                foreach (string sqlText in lstSqlText)
+                try
                 {
                     DAL.SQLHelper.ExecuteSqlWithGo(sqlText);
                 }
-            }
-            catch (Exception)
-            {
+                catch (Exception ex)
+                {
+                    UploadLog.SetLog("CheckDataTable:" + ex.Message);
+                }
             }
         }
     }

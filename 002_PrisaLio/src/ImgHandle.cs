@@ -55,16 +55,22 @@ namespace PrisaLio
                 strbase64ImgData = strbase64ImgData.Replace("data:image/jpg;base64,", "");
                 strbase64ImgData = strbase64ImgData.Replace("data:image/jpeg;base64,", "");
                 byte[] byteArray = Convert.FromBase64String(strbase64ImgData);
-                MemoryStream ms = new MemoryStream(byteArray, 0, byteArray.Length);
-                ms.Write(byteArray, 0, byteArray.Length);
-                Bitmap bitmap = new Bitmap(ms);
-                bitmap.Save(url, ImageFormat.Png);
-                ms.Close();
-                CompressImage(url, NewUrl, 50, 50);
+                using (MemoryStream ms = new MemoryStream(byteArray, 0, byteArray.Length))
+                {
+                    ms.Write(byteArray, 0, byteArray.Length);
+                    using (Bitmap bitmap = new Bitmap(ms))
+                    {
+                        bitmap.Save(url, ImageFormat.Png);
+                    }
+                }
+                if (!CompressImage(url, NewUrl, 50, 50))
+                {
+                    UploadLog.SetLog("AddImg:压缩失败 " + NewUrl);
+                }
             }
-            catch
+            catch (Exception ex)
             {
-
+                UploadLog.SetLog("AddImg:" + ex.Message);
             }
         }
 
@@ -77,7 +83,7 @@ namespace PrisaLio
             {
                 FileAttributes attr = File.GetAttributes(path);
                 //判断是不是文件夹
-                if (attr == FileAttributes.Directory)
+                if ((attr & FileAttributes.Directory) == FileAttributes.Directory)
                 {
                     Directory.Delete(path, true);
                 }
@@ -141,7 +147,9 @@ namespace PrisaLio
                     toheight = size1.Height;
                 }
 
-            Bitmap ob = new Bitmap(oldwidth, oldheight);
+            Bitmap ob;
+            try { ob = new Bitmap(oldwidth, oldheight); }
+            catch { iSource.Dispose(); throw; }
             using (Graphics g = Graphics.FromImage(ob))
             {
                 g.Clear(Color.WhiteSmoke);
@@ -176,7 +184,7 @@ namespace PrisaLio
                         if (fi.Length > 1024 * size)
                         {
                             flag = flag - 10;
-                            CompressImage(sFile, dFile, flag, size, false);
+                            return flag >= 0 && CompressImage(sFile, dFile, flag, size, false);
                         }
                     }
                     else

@@ -35,7 +35,7 @@ namespace PrisaLio.API
                 if (method.ToUpper() == "GET")
                 {
                     //如果请求的url没有带?，则加上
-                    url = url.TrimEnd('?', '&') + (url.Contains("?") ? "&" : "?");
+                    url = url.TrimEnd('?', '&') + (url.TrimEnd('?', '&').Contains("?") ? "&" : "?");
                     if (paraList != null)
                     {
                         foreach (KeyValuePair<string, string> param in paraList)
@@ -50,12 +50,14 @@ namespace PrisaLio.API
                     WebRequest wResult = WebRequest.Create(url);
                     wResult.Method = "GET";
                     //此方法，是访问的服务器安全层设置的，指定采用何种方式进行请求资源
-                    ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls;
+                    ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                     //获取网络响应
                     WebResponse response = wResult.GetResponse();
                     //根据网络响应流读写文本读取流
                     StreamReader sr = new StreamReader(response.GetResponseStream(), System.Text.Encoding.GetEncoding("utf-8"));
                     resultContext = sr.ReadToEnd();
+                    sr.Close();
+                    response.Close();
                 }
 
 
@@ -66,7 +68,7 @@ namespace PrisaLio.API
                     wResult.ServicePoint.Expect100Continue = false;
                     wResult.Method = "POST";
                     wResult.ContentType = "application/x-www-form-urlencoded";
-                    ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls;
+                    ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 
                     //拼接要提交参数数据
                     StringBuilder strtmp = new StringBuilder();
@@ -90,7 +92,7 @@ namespace PrisaLio.API
                             }
                             else
                             {
-                                strtmp.Append(param.Key + "=" + Uri.EscapeDataString(param.Value) + "&");
+                                strtmp.Append(param.Key + "=" + Uri.EscapeDataString(param.Value ?? "") + "&");
                             }
 
                         }
@@ -149,13 +151,13 @@ namespace PrisaLio.API
         {
             try
             {
-                string geturl = url.TrimEnd('?', '&') + (url.Contains("?") ? "&" : "?");
+                string geturl = url.TrimEnd('?', '&') + (url.TrimEnd('?', '&').Contains("?") ? "&" : "?");
 
                 if (paraList != null)
                 {
                     foreach (KeyValuePair<string, string> param in paraList)
                     {
-                        geturl += param.Key + "=" + param.Value + "&";
+                        geturl += param.Key + "=" + EscapeDataString(param.Value) + "&";
                     }
                     geturl = geturl.TrimEnd('?', '&');
                 }

@@ -66,11 +66,11 @@ namespace PrisaLio.Controllers
                 Hashtable hCultureLevelType = bLLCurrencyList.MCurrencyListToHashtable(bLLCurrencyList.GetCultureLevelTypeList());
                 foreach (DataRow item in dt.Rows)
                 {
-                    item["idCardType"] = hIDType[item["idCardType"].ToString()].ToString();
-                    item["workType"] = hWorkType[item["workType"].ToString()].ToString();
-                    item["workRole"] = hWorkRole[item["workRole"].ToString()].ToString();
-                    item["politicsType"] = hPoliticsType[item["politicsType"].ToString()].ToString();
-                    item["cultureLevelType"] = hCultureLevelType[item["cultureLevelType"].ToString()].ToString();
+                    item["idCardType"] = DataHandle.ToString(hIDType[item["idCardType"].ToString()], "");
+                    item["workType"] = DataHandle.ToString(hWorkType[item["workType"].ToString()], "");
+                    item["workRole"] = DataHandle.ToString(hWorkRole[item["workRole"].ToString()], "");
+                    item["politicsType"] = DataHandle.ToString(hPoliticsType[item["politicsType"].ToString()], "");
+                    item["cultureLevelType"] = DataHandle.ToString(hCultureLevelType[item["cultureLevelType"].ToString()], "");
                     item["isTeamLeaderValue"] = item["isTeamLeader"].ToString() == "1" ? "是" : "否";
 
                     item["IsWEEValue"] = item["IsWee"].ToString() == "1" ? "入场" : "出场";
@@ -271,6 +271,7 @@ namespace PrisaLio.Controllers
                     string ret = "";
                     HttpFileCollection files = System.Web.HttpContext.Current.Request.Files;
                     ExcleToDataTable(files, ref ret);
+                    Response.Write(ret);
                 }
             }
             catch (Exception)
@@ -299,8 +300,8 @@ namespace PrisaLio.Controllers
                 int maxSize = 10240000;
                 string fileType = ".xls,.xlsx";
 
-                newfileName = "EmployeeModel" + fileEx;
-                if (!fileType.Contains(fileEx))
+                newfileName = "EmployeeModel" + Guid.NewGuid().ToString("N") + fileEx;
+                if (!fileType.Split(',').Contains(fileEx))
                 {
                     ret = "文件类型不对，只能导入xls和xlsx格式的文件";
                     return;
@@ -316,6 +317,7 @@ namespace PrisaLio.Controllers
                 file.SaveAs(filePath);
 
                 ReadExcelByOledb(filePath);
+                System.IO.File.Delete(filePath);
 
 
             }
@@ -358,12 +360,13 @@ namespace PrisaLio.Controllers
         /// <param name="fileNamePath"></param>
         private void ReadExcelByOledb(string fileNamePath)
         {
+            OleDbConnection conn = null;
             try
             {
                 string strConn = "Provider=Microsoft.Ace.OleDb.12.0;" +
                     "data source=" + fileNamePath + ";Extended Properties='Excel 12.0; HDR=Yes; IMEX=1'";  //此连接可以操作.xls与.xlsx文件 (支持Excel2003 和 Excel2007 的连接字符串)   
 
-                OleDbConnection conn = new OleDbConnection(strConn);
+                conn = new OleDbConnection(strConn);
                 conn.Open();
 
                 DataTable sheetsName = conn.GetOleDbSchemaTable(OleDbSchemaGuid.Tables, new object[] { null, null, null, "TABLE" }); //得到所有sheet的名字
@@ -380,12 +383,17 @@ namespace PrisaLio.Controllers
                     OleDbDataAdapter oada = new OleDbDataAdapter(sql, conn);
 
                     oada.Fill(sheetsName);
+                    oada.Dispose();
                 }
                 conn.Close();
                 ToArrayList(sheetsName);
             }
             catch (Exception)
             {
+            }
+            finally
+            {
+                if (conn != null) conn.Close();
             }
 
         }
@@ -402,6 +410,8 @@ namespace PrisaLio.Controllers
                 foreach (DataColumn cl in dt.Columns)
                 {
                     string key = cl.ColumnName.Trim();
+                    if (!ImpCol.ContainsKey(key))
+                        continue;
                     if (ImpCol[key] == "EmpEnable")
                         row[key] = 1;
                     ht.Add(ImpCol[key], row[key].ToString().Trim());
@@ -426,7 +436,7 @@ namespace PrisaLio.Controllers
                     ImpCache[i] = ht;
                 }
 
-                System.Threading.ThreadPool.QueueUserWorkItem(new WaitCallback(bLLProjectWorker.ImportEmployee), ImpCache);
+                System.Threading.ThreadPool.QueueUserWorkItem(new WaitCallback(bLLProjectWorker.ImportEmployee), new ArrayList(ImpCache));
 
                 Response.Write(1);
             }

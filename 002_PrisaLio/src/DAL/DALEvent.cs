@@ -147,7 +147,7 @@ DROP TABLE #t1 DROP TABLE #t2 ";
                 "\tEmpID,\r\n" +
                 "\tIsFinish\r\n" +
                 "FROM TEvent WHERE datediff(day,EventTime,getdate())<90 and (IsFinish IS NULL or IsFinish=0) AND EmpID<>'' AND EventType IN(11,20,22,24,26,62,10,21,23,25,27,63))a LEFT JOIN TEmployee t \r\n" +
-                "ON t.EmpID=a.EmpID where (t.deleted!=1 and t.PersonCode!='') )c JOIN QProjectWorker qw ON qw.EmpID=c.EmpID LEFT JOIN (SELECT q.ID,q.teamSysNo,q2.projectCode FROM QTeam q JOIN QProject q2 ON q.ProjectID=q2.ID)d ON d.ID=qw.TeamID  WHERE qw.WEEstate=1 and (d.teamSysNo  is not null or d.teamSysNo!='') ORDER BY c.EventID\r\n";
+                "ON t.EmpID=a.EmpID where (t.deleted!=1 and t.PersonCode!='') )c JOIN QProjectWorker qw ON qw.EmpID=c.EmpID LEFT JOIN (SELECT q.ID,q.teamSysNo,q2.projectCode FROM QTeam q JOIN QProject q2 ON q.ProjectID=q2.ID)d ON d.ID=qw.TeamID  WHERE qw.WEEstate=1 and (d.teamSysNo  is not null and d.teamSysNo!='') ORDER BY c.EventID\r\n";
             DataTable dt2 = SQLHelper.QueryDataTable(strSql);
             return dt2;
 

@@ -101,7 +101,7 @@ namespace PrisaLio.DAL
         /// <returns></returns>
         public DataTable QueryTeamListSelectByImport()
         {
-            string strSql = "SELECT q.ID, q.teamName AS Name,s.corpName FROM QTeam q left join QProjectSubContractor s on q.ID=s.ID";
+            string strSql = "SELECT q.ID, q.teamName AS Name,qc.corpName FROM QTeam q left join QProjectSubContractor s on q.ProjectSubContractorID=s.ID left join qcorp qc on s.corpCode=qc.ID";
             DataTable dt = SQLHelper.QueryDataTable(strSql);
             return dt;
         }

@@ -6,6 +6,7 @@
  */
 using SuperSocket.SocketBase;
 using SuperSocket.SocketBase.Config;
+using Newtonsoft.Json;
 using SuperWebSocket;
 using System;
 using System.Collections;
@@ -34,13 +35,13 @@ namespace WebSockeTool
         {
             try
             {
-                Users = new Hashtable();
+                Users = Hashtable.Synchronized(new Hashtable());
                 Setup(port);
                 StartServer();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                PrisaLio.UploadLog.SetLog("WebSocketsHelper:" + ex.Message);
             }
         }
         /// <summary>
@@ -62,7 +63,8 @@ namespace WebSockeTool
             configurator(serverConfig);
 
 
-            websocketServer.Setup(rootConfig, serverConfig);
+            if (!websocketServer.Setup(rootConfig, serverConfig))
+                throw new InvalidOperationException("WebSocket server setup failed");
 
             WebSocketServer = websocketServer;
         }
@@ -89,21 +91,25 @@ namespace WebSockeTool
         }
         public void SendAllUser(string value)
         {
-            try
+            ArrayList sessions;
+            lock (Users.SyncRoot)
+                sessions = new ArrayList(Users.Values);
+            foreach (UserSesson v in sessions)
             {
-                foreach (UserSesson v in Users.Values)
+                try
                 {
                     v.Session.Send(value);
                 }
-            }
-            catch
-            {
+                catch
+                {
 
+                }
             }
         }
         public void StartServer()
         {
-            WebSocketServer.Start();
+            if (!WebSocketServer.Start())
+                throw new InvalidOperationException("WebSocket server did not start");
         }
         public void StopServer()
         {  
@@ -124,8 +130,8 @@ namespace WebSockeTool
         }
 
         /// <summary>
-        /// Builds the text by plain concatenation: index "1", cmd "a" and value "b" give
-        /// {"index":"1","cmd":"a","value":"b"}, the form callers pass to SendAllUser.
+        /// Builds the text with each part escaped as a JSON string: index "1", cmd "a" and value "b"
+        /// give {"index":"1","cmd":"a","value":"b"}, the form callers pass to SendAllUser.
         /// </summary>
         public string BuildStrToSend(string index, string cmd,  string value)
         {
@@ -133,7 +139,7 @@ namespace WebSockeTool
             ht["index"] = index;
             ht["cmd"] = cmd;
             ht["value"] = value;
-            string str = "{\"index\":\"" + index + "\",\"cmd\":\"" + cmd + "\",\"value\":\"" + value + "\"}";
+            string str = "{\"index\":" + JsonConvert.ToString(index) + ",\"cmd\":" + JsonConvert.ToString(cmd) + ",\"value\":" + JsonConvert.ToString(value) + "}";
             return str;
         }
 

@@ -101,19 +101,20 @@ namespace PrisaLio.API.UploadTask
                 return null;
             Byte[] toEncryptArray = System.Text.Encoding.UTF8.GetBytes(str);
 
-            RijndaelManaged rm = new RijndaelManaged
+            using (RijndaelManaged rm = new RijndaelManaged
             {
+                KeySize = 128,
+                BlockSize = 128,
                 Key = Keys,
                 Mode = CipherMode.ECB,
-                Padding = PaddingMode.PKCS7,
-                KeySize = 128,
-                BlockSize = 128
-            };
+                Padding = PaddingMode.PKCS7
+            })
+            using (ICryptoTransform cTransform = rm.CreateEncryptor())
+            {
+                Byte[] resultArray = cTransform.TransformFinalBlock(toEncryptArray, 0, toEncryptArray.Length);
 
-            ICryptoTransform cTransform = rm.CreateEncryptor();
-            Byte[] resultArray = cTransform.TransformFinalBlock(toEncryptArray, 0, toEncryptArray.Length);
-
-            return Convert.ToBase64String(resultArray, 0, resultArray.Length);
+                return Convert.ToBase64String(resultArray, 0, resultArray.Length);
+            }
         }
 
         /// <summary>
@@ -127,16 +128,18 @@ namespace PrisaLio.API.UploadTask
             if (string.IsNullOrEmpty(str))
                 return null;
             Byte[] toEncryptArray = Convert.FromBase64String(str);
-            RijndaelManaged rm = new RijndaelManaged
+            using (RijndaelManaged rm = new RijndaelManaged
             {
-                Key = System.Text.Encoding.UTF8.GetBytes(key),
+                Key = GetKeyBySeed(key),
                 Mode = CipherMode.ECB,
                 Padding = PaddingMode.PKCS7
-            };
-            ICryptoTransform cTransform = rm.CreateDecryptor();
-            Byte[] resultArray = cTransform.TransformFinalBlock(toEncryptArray, 0, toEncryptArray.Length);
+            })
+            using (ICryptoTransform cTransform = rm.CreateDecryptor())
+            {
+                Byte[] resultArray = cTransform.TransformFinalBlock(toEncryptArray, 0, toEncryptArray.Length);
 
-            return System.Text.Encoding.UTF8.GetString(resultArray);
+                return System.Text.Encoding.UTF8.GetString(resultArray);
+            }
         }
         /// <summary>
         /// 根据一个key得到对应加密后的key

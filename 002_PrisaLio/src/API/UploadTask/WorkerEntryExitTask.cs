@@ -55,7 +55,7 @@ namespace PrisaLio.API.UploadTask
                     string workRole = DataHandle.ToString(item["workRole"], "");
                     if (workRole == "10")
                     {
-                        if (item["pmCode"] != null)
+                        if (DataHandle.ToString(item["pmCode"], "") != "")
                         {
                             clinWorkerEntryExit.teamNo = DataHandle.ToString(item["pmCode"], "");
                         }
@@ -120,7 +120,7 @@ namespace PrisaLio.API.UploadTask
                             }
                             else if (outquery.status == "10")
                             {
-                                if (outquery.result.Contains("重复"))
+                                if (DataHandle.ToString(outquery.result, "").Contains("重复"))
                                 {
                                     dal.SetRequestSerialCode(item["ID"].ToString(), "", "", 1);
                                 }
@@ -138,9 +138,9 @@ namespace PrisaLio.API.UploadTask
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
-
+                UploadLog.SetLog("上传工人进出场QueryResult：" + ex.Message);
             }
         }
     }
