@@ -27,8 +27,9 @@ namespace PrisaLio
 
                 objMethod.Invoke(obj, null);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                UploadLog.SetLog("MInvoke:" + vMethodName + " " + (ex.InnerException ?? ex).Message);
             }
         }
 
