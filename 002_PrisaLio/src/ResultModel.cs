@@ -415,7 +415,7 @@ namespace PrisaLio
 			public string requestSerialCode { get; set; }
 		}
 	}
-    public class MApiMProjectWorkerUp
+    public class MApiProjectWorkerUp
     {
          /// <summary>
          /// Flat request for one worker that repeats the company and team fields beside the

@@ -56,31 +56,31 @@ namespace PrisaLio.API
         /// <summary>
         /// md5 16进制加密
         /// </summary>
-        /// <param name="encypStr"></param>
+        /// <param name="encryptStr"></param>
         /// <param name="charset"></param>
         /// <returns></returns>
-        public static string GetMD5(string encypStr, string charset)
+        public static string GetMD5(string encryptStr, string charset)
         {
             string retStr;
             MD5CryptoServiceProvider m5 = new MD5CryptoServiceProvider();
 
             //创建md5对象
-            byte[] inputBye;
-            byte[] outputBye;
+            byte[] inputBytes;
+            byte[] outputBytes;
 
             //使用指定编码方式把字符串转化为字节数组，失败时使用GB2312
             try
             {
-                inputBye = Encoding.GetEncoding(charset).GetBytes(encypStr);
+                inputBytes = Encoding.GetEncoding(charset).GetBytes(encryptStr);
             }
             catch (Exception)
             {
-                inputBye = Encoding.GetEncoding("GB2312").GetBytes(encypStr);
+                inputBytes = Encoding.GetEncoding("GB2312").GetBytes(encryptStr);
             }
-            outputBye = m5.ComputeHash(inputBye);
+            outputBytes = m5.ComputeHash(inputBytes);
             m5.Clear();
 
-            retStr = System.BitConverter.ToString(outputBye);
+            retStr = System.BitConverter.ToString(outputBytes);
             retStr = retStr.Replace("-", "").ToUpper();
             return retStr;
         }

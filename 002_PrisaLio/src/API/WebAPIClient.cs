@@ -113,9 +113,9 @@ namespace PrisaLio.API
                     WebResponse response = wResult.GetResponse();
                     Stream receiveStream = response.GetResponseStream();
                     Encoding code = Encoding.GetEncoding("utf-8");
-                    StreamReader srSrreader = new StreamReader(receiveStream, code);
+                    StreamReader reader = new StreamReader(receiveStream, code);
                     Char[] read = new Char[256];
-                    int count = srSrreader.Read(read, 0, 256);
+                    int count = reader.Read(read, 0, 256);
 
                     while (count > 0)
                     {
@@ -123,9 +123,9 @@ namespace PrisaLio.API
                         resultContext += str;
 
                         //读取缓冲区内容
-                        count = srSrreader.Read(read, 0, 256);
+                        count = reader.Read(read, 0, 256);
                     }
-                    srSrreader.Close();
+                    reader.Close();
                     response.Close();
                 }
                 return resultContext;
@@ -162,12 +162,12 @@ namespace PrisaLio.API
                     geturl = geturl.TrimEnd('?', '&');
                 }
 
-                HttpWebRequest httpResquest = System.Net.WebRequest.Create(geturl) as System.Net.HttpWebRequest;
-                httpResquest.Method = MethodType;
-                httpResquest.ContentType = "application/json";
-                httpResquest.ContentLength = 0;
-                httpResquest.ServicePoint.Expect100Continue = false;
-                httpResquest.Timeout = 3000;
+                HttpWebRequest httpRequest = System.Net.WebRequest.Create(geturl) as System.Net.HttpWebRequest;
+                httpRequest.Method = MethodType;
+                httpRequest.ContentType = "application/json";
+                httpRequest.ContentLength = 0;
+                httpRequest.ServicePoint.Expect100Continue = false;
+                httpRequest.Timeout = 3000;
 
                 if (MethodType == "POST")
                 {
@@ -176,9 +176,9 @@ namespace PrisaLio.API
 
                         byte[] postData = Encoding.UTF8.GetBytes(data);
 
-                        httpResquest.ContentLength = postData.Length;
+                        httpRequest.ContentLength = postData.Length;
 
-                        Stream reqStream = httpResquest.GetRequestStream();
+                        Stream reqStream = httpRequest.GetRequestStream();
 
                         reqStream.Write(postData, 0, postData.Length);
 
@@ -188,7 +188,7 @@ namespace PrisaLio.API
 
                     }
 
-                    HttpWebResponse httpResponse = (HttpWebResponse)httpResquest.GetResponse();
+                    HttpWebResponse httpResponse = (HttpWebResponse)httpRequest.GetResponse();
 
                     string encoding = httpResponse.ContentEncoding;
 
@@ -209,7 +209,7 @@ namespace PrisaLio.API
                 }
                 else
                 {
-                    HttpWebResponse response = (HttpWebResponse)httpResquest.GetResponse();
+                    HttpWebResponse response = (HttpWebResponse)httpRequest.GetResponse();
 
                     Stream dStream = response.GetResponseStream();
 

@@ -167,11 +167,11 @@ namespace PrisaLio.DAL
         /// 设置项目编号
         /// </summary>
         /// <param name="ID"></param>
-        /// <param name="pc"></param>
-        public void SetRequestSerialCode2(string ID, string pc)
+        /// <param name="projectCode"></param>
+        public void SetProjectCode(string ID, string projectCode)
         {
             SqlParameter[] parameters = {
-					new SqlParameter("@pc", (object)pc ?? DBNull.Value),
+					new SqlParameter("@pc", (object)projectCode ?? DBNull.Value),
 					new SqlParameter("@ID", (object)ID ?? DBNull.Value)
 			};
             string strSql = " UPDATE QProject SET ProjectCode = @pc,isFinish=1,requestSerialCode = ''  WHERE ID=@ID";

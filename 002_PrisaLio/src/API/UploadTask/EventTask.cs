@@ -17,7 +17,7 @@ namespace PrisaLio.API.UploadTask
         private static bool isStart = false;
         static DALEvent dal = new DALEvent();
 
-        static BLLProjectWorker dalPw = new BLLProjectWorker();
+        static BLLProjectWorker bLLProjectWorker = new BLLProjectWorker();
 
         /// <summary>
         /// 定时任务执行的间隔时间5秒

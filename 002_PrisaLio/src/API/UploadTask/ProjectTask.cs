@@ -135,7 +135,7 @@ namespace PrisaLio.API.UploadTask
                     string projectCode = json == null ? "" : DataHandle.ToString(json["projectCode"], "");
                     if (projectCode != "")
                     {
-                        dal.SetRequestSerialCode2(id, projectCode);
+                        dal.SetProjectCode(id, projectCode);
                         BLLUploadLog.SetOneLog("上传项目", "项目ID " + id + " 上传完成，项目编号：" + projectCode);
                     }
                     else

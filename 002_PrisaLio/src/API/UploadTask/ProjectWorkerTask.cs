@@ -23,7 +23,7 @@ namespace PrisaLio.API.UploadTask
         private static bool isStart = false;
         static DALProjectWorker dal = new DALProjectWorker();
 
-        static BLLProjectWorker dalPw = new BLLProjectWorker();
+        static BLLProjectWorker bLLProjectWorker = new BLLProjectWorker();
 
         /// <summary>
         /// 定时任务执行的间隔时间30秒
@@ -72,7 +72,7 @@ namespace PrisaLio.API.UploadTask
                     {
                         isAdd = false;
                     }
-                    string json = isAdd ? SetAddNormol(item) : SetUpdateNormol(item);
+                    string json = isAdd ? SetAddNormal(item) : SetUpdateNormal(item);
                     string url = isAdd ? ApiInterfaceName.GetProjectWorkerAdd() : ApiInterfaceName.GetProjectWorkerUpdate();
                     string result = ExecuteUpload.Upload(json, url);
                     if (result != "")
@@ -162,7 +162,7 @@ namespace PrisaLio.API.UploadTask
         /// </summary>
         /// <param name="dr"></param>
         /// <returns></returns>
-        private static string SetAddNormol(DataRow dr)
+        private static string SetAddNormal(DataRow dr)
         {
             MWorkerNormal mWorkNormal = new MWorkerNormal();
             mWorkNormal.workerName = DataHandle.ToString(dr["EmployeeName"], "");
@@ -171,7 +171,7 @@ namespace PrisaLio.API.UploadTask
             mWorkNormal.idCardNumber = AesEncryption.EncryptToJavaAes(DataHandle.ToString(dr["PersonCode"], ""), AccountInformation.GetAppsecret());
             mWorkNormal.nation = DataHandle.ToString(dr["Note4"], "");
             mWorkNormal.address = DataHandle.ToString(dr["Home"], "");
-            mWorkNormal.headImage = "data:image/png;base64," + dalPw.GetEmpPhotoBase64(dr["PhotoName"].ToString());
+            mWorkNormal.headImage = "data:image/png;base64," + bLLProjectWorker.GetEmpPhotoBase64(dr["PhotoName"].ToString());
             mWorkNormal.politicsType = DataHandle.ToString(dr["politicsType"], "");
             mWorkNormal.cellPhone = DataHandle.ToString(dr["Phone"], "");
             mWorkNormal.cultureLevelType = DataHandle.ToString(dr["cultureLevelType"], "");
@@ -186,7 +186,7 @@ namespace PrisaLio.API.UploadTask
         /// </summary>
         /// <param name="dr"></param>
         /// <returns></returns>
-        private static string SetUpdateNormol(DataRow dr)
+        private static string SetUpdateNormal(DataRow dr)
         {
             MWorkerNormal mWorkNormal = new MWorkerNormal();
             mWorkNormal.workerName = DataHandle.ToString(dr["EmployeeName"], "");
@@ -195,7 +195,7 @@ namespace PrisaLio.API.UploadTask
             mWorkNormal.idCardNumber = AesEncryption.EncryptToJavaAes(DataHandle.ToString(dr["PersonCode"], ""), AccountInformation.GetAppsecret());
             mWorkNormal.nation = DataHandle.ToString(dr["Note4"], "");
             mWorkNormal.address = DataHandle.ToString(dr["Home"], "");
-            mWorkNormal.headImage = "data:image/png;base64," + dalPw.GetEmpPhotoBase64(dr["PhotoName"].ToString());
+            mWorkNormal.headImage = "data:image/png;base64," + bLLProjectWorker.GetEmpPhotoBase64(dr["PhotoName"].ToString());
             mWorkNormal.politicsType = DataHandle.ToString(dr["politicsType"], "");
             mWorkNormal.cellPhone = DataHandle.ToString(dr["Phone"], "");
             mWorkNormal.cultureLevelType = DataHandle.ToString(dr["cultureLevelType"], "");
@@ -242,7 +242,7 @@ namespace PrisaLio.API.UploadTask
                 workList.workRole = int.Parse(dr["workRole"].ToString());
                 workList.nation = dr["Note4"].ToString();
                 workList.address = dr["Home"].ToString();
-                workList.headImage = "data:image/png;base64," + dalPw.GetEmpPhotoBase64(dr["PhotoName"].ToString());
+                workList.headImage = "data:image/png;base64," + bLLProjectWorker.GetEmpPhotoBase64(dr["PhotoName"].ToString());
                 workList.politicsType = dr["politicsType"].ToString();
                 workList.cellPhone = dr["Phone"].ToString();
                 workList.cultureLevelType = dr["cultureLevelType"].ToString();
@@ -268,7 +268,7 @@ namespace PrisaLio.API.UploadTask
         {
             try
             {
-                MApiMProjectWorkerUp.InProjectWorker mpw = new MApiMProjectWorkerUp.InProjectWorker();
+                MApiProjectWorkerUp.InProjectWorker mpw = new MApiProjectWorkerUp.InProjectWorker();
 
 
                 mpw.workType = dr["workType"].ToString();
@@ -298,7 +298,7 @@ namespace PrisaLio.API.UploadTask
                 mpw.workRole = int.Parse(dr["workRole"].ToString());
                 mpw.nation = dr["Note4"].ToString();
                 mpw.address = dr["Home"].ToString();
-                mpw.headImage = "data:image/png;base64," + dalPw.GetEmpPhotoBase64(dr["PhotoName"].ToString());
+                mpw.headImage = "data:image/png;base64," + bLLProjectWorker.GetEmpPhotoBase64(dr["PhotoName"].ToString());
                 mpw.politicsType = dr["politicsType"].ToString();
                 mpw.cellPhone = dr["Phone"].ToString();
                 mpw.cultureLevelType = dr["cultureLevelType"].ToString();
@@ -520,13 +520,13 @@ namespace PrisaLio.API.UploadTask
         {
             try
             {
-                MWorkerQuery.InWorkerQuery clinWorkerQuery = new MWorkerQuery.InWorkerQuery();
-                clinWorkerQuery.pageIndex = 0;
-                clinWorkerQuery.pageSize = 10;
-                clinWorkerQuery.projectCode = dr["projectCode"].ToString();
-                clinWorkerQuery.idCardType = dr["idCardType"].ToString();
-                clinWorkerQuery.idCardNumber = AesEncryption.Encrypt(dr["PersonCode"].ToString(), AccountInformation.GetAppsecret(),System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7);
-                string workerquery = ExecuteUpload.Upload(APJson.Encode(clinWorkerQuery), ApiInterfaceName.GetProjectWorkerQuery());
+                MWorkerQuery.InWorkerQuery workerQuery = new MWorkerQuery.InWorkerQuery();
+                workerQuery.pageIndex = 0;
+                workerQuery.pageSize = 10;
+                workerQuery.projectCode = dr["projectCode"].ToString();
+                workerQuery.idCardType = dr["idCardType"].ToString();
+                workerQuery.idCardNumber = AesEncryption.Encrypt(dr["PersonCode"].ToString(), AccountInformation.GetAppsecret(),System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.PKCS7);
+                string workerquery = ExecuteUpload.Upload(APJson.Encode(workerQuery), ApiInterfaceName.GetProjectWorkerQuery());
                 object workerqueryobj = ResultProcessing.Handle(workerquery);
                 if (workerqueryobj != null)
                 {

@@ -15,7 +15,7 @@ namespace PrisaLio.API.UploadTask
         private static bool isStart = false;
         static DALWorkerEntryExit dal = new DALWorkerEntryExit();
 
-        static BLLProjectWorker dalPw = new BLLProjectWorker();
+        static BLLProjectWorker bLLProjectWorker = new BLLProjectWorker();
 
         /// <summary>
         /// 定时任务执行的间隔时间30秒
@@ -51,13 +51,13 @@ namespace PrisaLio.API.UploadTask
                 DataTable dt = dal.QueryUploadList();
                 foreach (DataRow item in dt.Rows)
                 {
-                    MApiWorkerEntryExit.InWorkerEntryExit clinWorkerEntryExit = new MApiWorkerEntryExit.InWorkerEntryExit();
+                    MApiWorkerEntryExit.InWorkerEntryExit workerEntryExit = new MApiWorkerEntryExit.InWorkerEntryExit();
                     string workRole = DataHandle.ToString(item["workRole"], "");
                     if (workRole == "10")
                     {
                         if (DataHandle.ToString(item["pmCode"], "") != "")
                         {
-                            clinWorkerEntryExit.teamNo = DataHandle.ToString(item["pmCode"], "");
+                            workerEntryExit.teamNo = DataHandle.ToString(item["pmCode"], "");
                         }
                         else
                         {
@@ -66,18 +66,18 @@ namespace PrisaLio.API.UploadTask
                     }
                     else
                     {
-                        clinWorkerEntryExit.teamNo = item["teamSysNo"].ToString();
+                        workerEntryExit.teamNo = item["teamSysNo"].ToString();
                     }
 
-                    clinWorkerEntryExit.projectNo = item["projectCode"].ToString();
-                    if (string.IsNullOrEmpty(clinWorkerEntryExit.teamNo)) clinWorkerEntryExit.teamNo = item["teamSysNo"].ToString();
-                    clinWorkerEntryExit.sourceAreaCode = item["sourceAreaCode"].ToString();
-                    clinWorkerEntryExit.idCardType = item["idCardType"].ToString();
-                    clinWorkerEntryExit.idCardNumber = AesEncryption.EncryptToJavaAes(item["PersonCode"].ToString(), AccountInformation.GetAppsecret());
-                    clinWorkerEntryExit.date = DateTime.Now.ToString("yyyy-MM-dd");
+                    workerEntryExit.projectNo = item["projectCode"].ToString();
+                    if (string.IsNullOrEmpty(workerEntryExit.teamNo)) workerEntryExit.teamNo = item["teamSysNo"].ToString();
+                    workerEntryExit.sourceAreaCode = item["sourceAreaCode"].ToString();
+                    workerEntryExit.idCardType = item["idCardType"].ToString();
+                    workerEntryExit.idCardNumber = AesEncryption.EncryptToJavaAes(item["PersonCode"].ToString(), AccountInformation.GetAppsecret());
+                    workerEntryExit.date = DateTime.Now.ToString("yyyy-MM-dd");
                     int type = DataHandle.ToInt(item["IsWEE"]) == 1 ? 1 : 2;//IsWEE 1进场 0出场
-                    clinWorkerEntryExit.type = type;
-                    string result = ExecuteUpload.Upload(APJson.Encode(clinWorkerEntryExit), ApiInterfaceName.GetWorkerEntryExitAdd());
+                    workerEntryExit.type = type;
+                    string result = ExecuteUpload.Upload(APJson.Encode(workerEntryExit), ApiInterfaceName.GetWorkerEntryExitAdd());
                     if (result != "")
                     {
                         InQueryResult outpart = APJson.JsonToModel<InQueryResult>(result);

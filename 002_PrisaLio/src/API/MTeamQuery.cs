@@ -5,9 +5,9 @@ namespace PrisaLio.API
     /// <summary>
     /// 班组查询类
     /// </summary>
-    public class MMTeamQuery
+    public class MTeamQuery
     {
-        public MMTeamQuery()
+        public MTeamQuery()
         {
         }
 
