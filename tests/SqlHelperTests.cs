@@ -22,7 +22,7 @@ namespace PrisaLio.Tests
                     new[] { new SqlParameter("@t", day.AddMinutes(i)), new SqlParameter("@emp", emp), new SqlParameter("@card", "C" + i) });
 
             int count = 0;
-            var page = new DALEvent().QueryEvenList("", 2, 2, "2001-02-03 00:00:00", "2001-02-03 23:59:59", ref count);
+            var page = new DALEvent().QueryEventList("", 2, 2, "2001-02-03 00:00:00", "2001-02-03 23:59:59", ref count);
 
             Assert.Equal(5, count);
             Assert.Equal(new[] { "C2", "C1" }, page.Rows.Cast<DataRow>().Select(r => r["CardNo"].ToString()).ToArray());

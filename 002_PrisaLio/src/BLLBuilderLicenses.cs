@@ -28,18 +28,18 @@ namespace PrisaLio
         public int EditBaseBuilderLicenses(string json)
         {
             MbuilderLicenses m = APJson.JsonToModel<MbuilderLicenses>(json);
-            bool isSussess = false;
+            bool isSuccess = false;
             //没有id,新增
             if (m.ID == null || string.IsNullOrEmpty(m.ID.ToString()))
             {
-                isSussess = dALBuilderLicenses.AddBasebuilderLicenses(m);
+                isSuccess = dALBuilderLicenses.AddBasebuilderLicenses(m);
             }
             else
             {
-                isSussess = dALBuilderLicenses.UpdateBasebuilderLicenses(m);
+                isSuccess = dALBuilderLicenses.UpdateBasebuilderLicenses(m);
             }
 
-            return isSussess ? 1 : 0;
+            return isSuccess ? 1 : 0;
         }
         /// <summary>
         /// 删除

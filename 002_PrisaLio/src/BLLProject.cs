@@ -38,19 +38,19 @@ namespace PrisaLio
         public int EditBaseProject(string json)
         {
             MProject m = APJson.JsonToModel<MProject>(json);
-            bool isSussess = false;
+            bool isSuccess = false;
             //没有id,新增
             if (m.ID == null || string.IsNullOrEmpty(m.ID.ToString()))
             {
-                isSussess = dALProject.AddBaseProject(m);
+                isSuccess = dALProject.AddBaseProject(m);
 
             }
             else
             {
-                isSussess = dALProject.UpdateBaseProject(m);
+                isSuccess = dALProject.UpdateBaseProject(m);
             }
 
-            return isSussess ? 1 : 0;
+            return isSuccess ? 1 : 0;
         }
         /// <summary>
         /// 删除项目

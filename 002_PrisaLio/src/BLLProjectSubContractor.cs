@@ -31,18 +31,18 @@ namespace PrisaLio
         public int EditBaseProjectSubContractor(string json)
         {
             MProjectSubContractor m = APJson.JsonToModel<MProjectSubContractor>(json);
-            bool isSussess = false;
+            bool isSuccess = false;
             //没有id,新增
             if (m.ID == null || string.IsNullOrEmpty(m.ID.ToString()))
             {
-                isSussess = dALProjectSubContractor.AddBaseProjectSubContractor(m);
+                isSuccess = dALProjectSubContractor.AddBaseProjectSubContractor(m);
             }
             else
             {
-                isSussess = dALProjectSubContractor.UpdateBaseProjectSubContractor(m);
+                isSuccess = dALProjectSubContractor.UpdateBaseProjectSubContractor(m);
             }
 
-            return isSussess ? 1 : 0;
+            return isSuccess ? 1 : 0;
         }
         /// <summary>
         /// 删除分包单位

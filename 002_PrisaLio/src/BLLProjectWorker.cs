@@ -50,7 +50,7 @@ namespace PrisaLio
         /// </summary>
         public int EditBaseProjectWorker(string json)
         {
-            bool isSussess = false;
+            bool isSuccess = false;
             MProjectWorker m = APJson.JsonToModel<MProjectWorker>(json);
             if (m != null)
             {
@@ -80,11 +80,11 @@ namespace PrisaLio
                 {
                     m.EmpID = Guid.NewGuid().ToString();
                     Addimg(m.EmpID, m.base64img);
-                    isSussess = dALProjectWorker.AddBaseProjectWorker(m);
+                    isSuccess = dALProjectWorker.AddBaseProjectWorker(m);
                 }
                 else
                 {
-                    isSussess = dALProjectWorker.UpdateBaseProjectWorker(m);
+                    isSuccess = dALProjectWorker.UpdateBaseProjectWorker(m);
                     if (!string.IsNullOrEmpty(m.base64img))
                     {
                         Addimg(m.EmpID, m.base64img);
@@ -97,7 +97,7 @@ namespace PrisaLio
                 }
             }
 
-            return isSussess ? 1 : 0;
+            return isSuccess ? 1 : 0;
         }
 
         /// <summary>
@@ -121,13 +121,13 @@ namespace PrisaLio
                         }
                         else
                         {
-                            bool isSussess = dALProjectWorker.DeleteBaseProjectWorker(id);
-                            if (isSussess)
+                            bool isSuccess = dALProjectWorker.DeleteBaseProjectWorker(id);
+                            if (isSuccess)
                             {
                                 DeleteImg(id);
                             }
 
-                            return isSussess ? 1 : 0;
+                            return isSuccess ? 1 : 0;
 
                         }
                     }
@@ -209,12 +209,12 @@ namespace PrisaLio
                 Hashtable htPoliticsTypeList = bLLCurrencyList.MCurrencyListToHashtableName(bLLCurrencyList.GetPoliticsTypeList());//政治面貌列表
                 Hashtable htCultureLevelTypeList = bLLCurrencyList.MCurrencyListToHashtableName(bLLCurrencyList.GetCultureLevelTypeList());//文化等级列表
 
-                int i = list.Count;
-                decimal n = 0;
-                int m = 0;
+                int total = list.Count;
+                decimal percent = 0;
+                int done = 0;
                 foreach (Hashtable item in list)
                 {
-                    m++;
+                    done++;
                     MProjectWorker bean = new MProjectWorker();
                     bean.EmpID = Guid.NewGuid().ToString();
                     bean.TeamID = DataHandle.ToString(htTeam[DataHandle.ToString(item["TeamID"], "")], "");
@@ -282,15 +282,15 @@ namespace PrisaLio
                     }
                     else
                     {
-                        bool isSussess = dALProjectWorker.AddBaseProjectWorker(bean);
-                        item["ImportState"] = isSussess ? "成功" : "失败";
-                        if (isSussess)
+                        bool isSuccess = dALProjectWorker.AddBaseProjectWorker(bean);
+                        item["ImportState"] = isSuccess ? "成功" : "失败";
+                        if (isSuccess)
                         {
                             Addimg(bean.EmpID, strBase64);
                         }
 
-                        n = (decimal.Parse(m.ToString()) / decimal.Parse(i.ToString())) * 100;
-                        UIShows.ShowPercent(n);
+                        percent = (decimal)done / total * 100;
+                        UIShows.ShowPercent(percent);
                     }
                 }
 

@@ -29,18 +29,18 @@ namespace PrisaLio
         public int EditBaseTeam(string json)
         {
             MTeam m = APJson.JsonToModel<MTeam>(json);
-            bool isSussess = false;
+            bool isSuccess = false;
             //没有id,新增
             if (m.ID == null || string.IsNullOrEmpty(m.ID.ToString()))
             {
-                isSussess = dALTeam.AddBaseTeam(m);
+                isSuccess = dALTeam.AddBaseTeam(m);
             }
             else
             {
-                isSussess = dALTeam.UpdateBaseTeam(m);
+                isSuccess = dALTeam.UpdateBaseTeam(m);
             }
 
-            return isSussess ? 1 : 0;
+            return isSuccess ? 1 : 0;
         }
         /// <summary>
         /// 删除

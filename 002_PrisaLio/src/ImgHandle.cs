@@ -35,7 +35,7 @@ namespace PrisaLio
             try
             {
                 byte[] img = System.IO.File.ReadAllBytes(url);
-                return (Convert.ToBase64String(img));
+                return Convert.ToBase64String(img);
             }
             catch
             {
@@ -103,17 +103,17 @@ namespace PrisaLio
         /// </summary>
         /// <param name="sFile">原图保存地址</param>
         /// <param name="dFile">保存图片地址</param>
-        /// <param name="flag">压缩质量（1-100）</param>
+        /// <param name="quality">压缩质量（1-100）</param>
         /// <param name="size">压缩后图片的最大大小</param>
-        /// <param name="sfsc">是否是第一次调用</param>
-        public static bool CompressImage(string sFile, string dFile, int flag = 90, int size = 300, bool sfsc = true)
+        /// <param name="isFirstCall">是否是第一次调用</param>
+        public static bool CompressImage(string sFile, string dFile, int quality = 90, int size = 300, bool isFirstCall = true)
         {
             //如果是第一次调用，原始图像大小小于要压缩的大小，不压缩
             Image iSource = System.Drawing.Image.FromFile(sFile);
             ImageFormat tFormat = iSource.RawFormat;
 
             FileInfo firstFileInfo = new FileInfo(sFile);
-            if (sfsc == true && firstFileInfo.Length < size * 1024)
+            if (isFirstCall == true && firstFileInfo.Length < size * 1024)
             {
                 iSource.Dispose();
                 firstFileInfo.CopyTo(dFile, true);
@@ -162,7 +162,7 @@ namespace PrisaLio
                 //以下代码为保存图片时，设置压缩质量
                 EncoderParameters ep = new EncoderParameters();
                 long[] qy = new long[1];
-                qy[0] = flag;//设置压缩的比例1-100
+                qy[0] = quality;//设置压缩的比例1-100
                 EncoderParameter eParam = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, qy);
                 ep.Param[0] = eParam;
                 try
@@ -183,8 +183,8 @@ namespace PrisaLio
                         FileInfo fi = new FileInfo(dFile);
                         if (fi.Length > 1024 * size)
                         {
-                            flag = flag - 10;
-                            return flag >= 0 && CompressImage(sFile, dFile, flag, size, false);
+                            quality = quality - 10;
+                            return quality >= 0 && CompressImage(sFile, dFile, quality, size, false);
                         }
                     }
                     else

@@ -17,9 +17,9 @@ namespace PrisaLio.BLL
         /// <param name="ToDate"></param>
         /// <param name="count"></param>
         /// <returns></returns>
-        public DataTable QueryEvenList(string Key, int Size, int Index, string FrmDate, string ToDate, ref int count)
+        public DataTable QueryEventList(string Key, int Size, int Index, string FrmDate, string ToDate, ref int count)
         {
-            return dALEvent.QueryEvenList(Key, Size, Index, FrmDate, ToDate, ref count);
+            return dALEvent.QueryEventList(Key, Size, Index, FrmDate, ToDate, ref count);
         }
 
         DALEvent dALEvent = new DALEvent();

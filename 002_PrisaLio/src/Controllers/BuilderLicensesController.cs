@@ -47,8 +47,8 @@ namespace PrisaLio.Controllers
         /// </summary>
         public void QueryOneBuilderLicenses()
         {
-            string issueID = Request["id"];
-            DataTable dt = bLLBuilderLicenses.QueryOneBuilderLicenses(issueID);
+            string id = Request["id"];
+            DataTable dt = bLLBuilderLicenses.QueryOneBuilderLicenses(id);
             Hashtable ht = DataHandle.GetToHashtable(dt);
             Response.Write(APJson.Encode(ht));
         }

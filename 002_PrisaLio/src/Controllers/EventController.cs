@@ -53,7 +53,7 @@ namespace PrisaLio.Controllers
                 ToDate = DateTime.Parse(ToDate).ToString("yyyy-MM-dd") + " 23:59:59";
             }
             int count = 0;
-            DataTable dt = bLLEvent.QueryEvenList("", DataHandle.ToInt(Request["limit"]), DataHandle.ToInt(Request["page"]), FrmDate, ToDate, ref count);
+            DataTable dt = bLLEvent.QueryEventList("", DataHandle.ToInt(Request["limit"]), DataHandle.ToInt(Request["page"]), FrmDate, ToDate, ref count);
             Response.Write(layui.SetBaseTableListPage(dt, DataHandle.ToInt(Request["page"]), DataHandle.ToInt(Request["limit"]), null, true, count));
         }
 

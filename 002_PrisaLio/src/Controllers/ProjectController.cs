@@ -46,8 +46,8 @@ namespace PrisaLio.Controllers
         /// </summary>
         public void QueryOneProject()
         {
-            string issueID = Request["id"];
-            DataTable dt = bLLProject.QueryOneProject(issueID);
+            string id = Request["id"];
+            DataTable dt = bLLProject.QueryOneProject(id);
             Hashtable ht = DataHandle.GetToHashtable(dt);
             Response.Write(APJson.Encode(ht));
         }

@@ -197,7 +197,7 @@ namespace PrisaLio.Controllers
         {
             try
             {
-                GetExcleToDataTable();
+                GetExcelToDataTable();
             }
             catch (Exception)
             {
@@ -257,7 +257,7 @@ namespace PrisaLio.Controllers
 
         }
 
-        private void GetExcleToDataTable()
+        private void GetExcelToDataTable()
         {
             try
             {
@@ -270,7 +270,7 @@ namespace PrisaLio.Controllers
                     }
                     string ret = "";
                     HttpFileCollection files = System.Web.HttpContext.Current.Request.Files;
-                    ExcleToDataTable(files, ref ret);
+                    ExcelToDataTable(files, ref ret);
                     Response.Write(ret);
                 }
             }
@@ -279,7 +279,7 @@ namespace PrisaLio.Controllers
                 return;
             }
         }
-        public void ExcleToDataTable(HttpFileCollection files, ref string ret)
+        public void ExcelToDataTable(HttpFileCollection files, ref string ret)
         {
             DataTable dt = new DataTable();
             HttpPostedFile file = files[0];
@@ -380,10 +380,10 @@ namespace PrisaLio.Controllers
                     //查询并把数据存于DataTable中
                     string sql = string.Format("SELECT * FROM [{0}]", firstSheetName);
                     sheetsName = new DataTable();
-                    OleDbDataAdapter oada = new OleDbDataAdapter(sql, conn);
+                    OleDbDataAdapter adapter = new OleDbDataAdapter(sql, conn);
 
-                    oada.Fill(sheetsName);
-                    oada.Dispose();
+                    adapter.Fill(sheetsName);
+                    adapter.Dispose();
                 }
                 conn.Close();
                 ToArrayList(sheetsName);
@@ -554,9 +554,9 @@ namespace PrisaLio.Controllers
         /// </summary>
         public void OutAllProjectWorker()
         {
-            bool bFalg = bLLProjectWorker.OutAll();
+            bool isSuccess = bLLProjectWorker.OutAll();
 
-            if (bFalg)
+            if (isSuccess)
             {
                 Response.Write(1);
             }

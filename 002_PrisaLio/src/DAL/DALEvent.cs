@@ -159,7 +159,7 @@ DROP TABLE #t1 DROP TABLE #t2 ";
         /// <param name="FrmDate">开始时间</param>
         /// <param name="ToDate">结束时间</param>
         /// <returns></returns>
-        public DataTable QueryEvenList(string Key, int Size, int Index,
+        public DataTable QueryEventList(string Key, int Size, int Index,
           string FrmDate, string ToDate, ref int count)
         {
             Index--;

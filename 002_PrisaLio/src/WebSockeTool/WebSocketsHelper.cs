@@ -49,7 +49,7 @@ namespace WebSockeTool
         /// configurator fills the ServerConfig before it is passed in; the root config turns off
         /// the performance data collector.
         /// </summary>
-        public void Setup1(WebSocketServer websocketServer, Action<ServerConfig> configurator)
+        public void Setup(WebSocketServer websocketServer, Action<ServerConfig> configurator)
         {
             var rootConfig = new RootConfig()
             {
@@ -74,14 +74,14 @@ namespace WebSockeTool
         /// </summary>
         public void Setup(int port)
         {
-            Setup1(new WebSocketServer()
-            , c1 =>
+            Setup(new WebSocketServer()
+            , config =>
             {
-                c1.Port = port;
-                c1.Ip = "Any";
-                c1.MaxConnectionNumber = 100;
-                c1.MaxRequestLength = 100000;
-                c1.Name = "SuperWebSocket ServerImg";
+                config.Port = port;
+                config.Ip = "Any";
+                config.MaxConnectionNumber = 100;
+                config.MaxRequestLength = 100000;
+                config.Name = "SuperWebSocket ServerImg";
             });
         }
 
