@@ -10,8 +10,7 @@ namespace PrisaLio
         /// </summary>
         public DataTable QueryBuilderLicensesList(string id)
         {
-            DataTable dt = dALBuilderLicenses.QuerybuilderLicensesList(id);
-            return dt;
+            return dALBuilderLicenses.QuerybuilderLicensesList(id);
         }
 
         /// <summary>
@@ -30,7 +29,7 @@ namespace PrisaLio
             MbuilderLicenses m = APJson.JsonToModel<MbuilderLicenses>(json);
             bool isSuccess = false;
             //没有id,新增
-            if (m.ID == null || string.IsNullOrEmpty(m.ID.ToString()))
+            if (m.ID == null || string.IsNullOrEmpty(m.ID))
             {
                 isSuccess = dALBuilderLicenses.AddBasebuilderLicenses(m);
             }

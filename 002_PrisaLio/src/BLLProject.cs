@@ -40,7 +40,7 @@ namespace PrisaLio
             MProject m = APJson.JsonToModel<MProject>(json);
             bool isSuccess = false;
             //没有id,新增
-            if (m.ID == null || string.IsNullOrEmpty(m.ID.ToString()))
+            if (m.ID == null || string.IsNullOrEmpty(m.ID))
             {
                 isSuccess = dALProject.AddBaseProject(m);
 

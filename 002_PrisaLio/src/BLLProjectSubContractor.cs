@@ -13,8 +13,7 @@ namespace PrisaLio
         /// </summary>
         public DataTable QueryProjectSubContractorList()
         {
-            DataTable dt = dALProjectSubContractor.QueryProjectSubContractorList();
-            return dt;
+            return dALProjectSubContractor.QueryProjectSubContractorList();
         }
 
         /// <summary>
@@ -33,7 +32,7 @@ namespace PrisaLio
             MProjectSubContractor m = APJson.JsonToModel<MProjectSubContractor>(json);
             bool isSuccess = false;
             //没有id,新增
-            if (m.ID == null || string.IsNullOrEmpty(m.ID.ToString()))
+            if (m.ID == null || string.IsNullOrEmpty(m.ID))
             {
                 isSuccess = dALProjectSubContractor.AddBaseProjectSubContractor(m);
             }

@@ -28,8 +28,7 @@ namespace PrisaLio
         /// </summary>
         public DataTable QueryProjectWorkerList(string projectID, string projectSubContractorID, string teamID, string key)
         {
-            DataTable dt = dALProjectWorker.QueryProjectWorkerList(projectID, projectSubContractorID, teamID, key);
-            return dt;
+            return dALProjectWorker.QueryProjectWorkerList(projectID, projectSubContractorID, teamID, key);
         }
 
         /// <summary>
@@ -76,7 +75,7 @@ namespace PrisaLio
                     return 0;
                 }
                 //没有id,新增
-                if (m.ID == null || string.IsNullOrEmpty(m.ID.ToString()))
+                if (m.ID == null || string.IsNullOrEmpty(m.ID))
                 {
                     m.EmpID = Guid.NewGuid().ToString();
                     Addimg(m.EmpID, m.base64img);

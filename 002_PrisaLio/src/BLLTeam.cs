@@ -11,8 +11,7 @@ namespace PrisaLio
         /// </summary>
         public DataTable QueryTeamList(string projectID, string projectSubContractorID)
         {
-            DataTable dt = dALTeam.QueryTeamList(projectID, projectSubContractorID);
-            return dt;
+            return dALTeam.QueryTeamList(projectID, projectSubContractorID);
         }
 
         /// <summary>
@@ -31,7 +30,7 @@ namespace PrisaLio
             MTeam m = APJson.JsonToModel<MTeam>(json);
             bool isSuccess = false;
             //没有id,新增
-            if (m.ID == null || string.IsNullOrEmpty(m.ID.ToString()))
+            if (m.ID == null || string.IsNullOrEmpty(m.ID))
             {
                 isSuccess = dALTeam.AddBaseTeam(m);
             }

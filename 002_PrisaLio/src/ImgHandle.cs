@@ -19,8 +19,7 @@ namespace PrisaLio
         {
             try
             {
-                byte[] img = System.IO.File.ReadAllBytes(url);
-                return img;
+                return File.ReadAllBytes(url);
             }
             catch
             {

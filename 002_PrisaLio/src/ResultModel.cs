@@ -22,22 +22,21 @@ namespace PrisaLio
         /// </summary>
         public static object Handle(string json)
 		{
-            PrisaLio.MModel item = PrisaLio.APJson.JsonToModel<PrisaLio.MModel>(json);
+            MModel item = APJson.JsonToModel<MModel>(json);
 			if (item != null)
 			{
 				if (item.code == "0")
 				{
                     // item.data is an untyped object, so it is encoded back to JSON text for the
                     // caller instead of being handed over as parsed.
-                    var str = PrisaLio.APJson.Encode(item.data);
-                    return str;
+                    return APJson.Encode(item.data);
 				}
 				else if (item.code == "-1")
 				{
 					UploadLog.SetLog("ResultProcessing.Handle 执行失败code=-1 返回的json：" + json);
 					if (item.data != null)
 					{
-						return PrisaLio.APJson.Encode(item.data);
+						return APJson.Encode(item.data);
 					}
 					else return item.message;
 				}
@@ -60,7 +59,7 @@ namespace PrisaLio
         /// </summary>
         public static object Handle2(string json)
 		{
-            PrisaLio.InQueryResult item = PrisaLio.APJson.JsonToModel<PrisaLio.InQueryResult>(json);
+            InQueryResult item = APJson.JsonToModel<InQueryResult>(json);
 			if (item != null)
 			{
 				if (!string.IsNullOrEmpty(item.requestSerialNo))
@@ -85,13 +84,12 @@ namespace PrisaLio
     	/// </summary>
     	public static object Handle(string json, ref string Mess, string empJson = "")
 		{
-            PrisaLio.MModel item = PrisaLio.APJson.JsonToModel<PrisaLio.MModel>(json);
+            MModel item = APJson.JsonToModel<MModel>(json);
 			if (item != null)
 			{
 				if (item.code == "0")
 				{
-                    var str = PrisaLio.APJson.Encode(item.data);
-                    return str;
+                    return APJson.Encode(item.data);
 				}
 				else
 				{

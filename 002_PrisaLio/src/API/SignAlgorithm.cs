@@ -27,8 +27,7 @@ namespace PrisaLio.API
             stringSignTemp = stringSignTemp + "timestamp" + (request.timestamp ?? DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));//添加timestamp字段
             stringSignTemp = stringSignTemp + "token" + request.token + request.token;//添加token字段
 
-            string signUpper = UserMd5(stringSignTemp);
-            return signUpper;
+            return UserMd5(stringSignTemp);
         }
 
 
@@ -101,8 +100,6 @@ namespace PrisaLio.API
                 string ret = "";
                 for (int i = 0; i < hash.Length; i++)
                     ret += hash[i].ToString("X").PadLeft(2, '0');
-
-                str = ret.ToUpper();
                 return ret.ToUpper();
                 
             }
@@ -179,12 +176,11 @@ namespace PrisaLio.API
         /// <returns></returns>
         private static string UserMd5(string str)
         {
-            string cl = str;
             string pwd = "";
             //创建md5对象
             MD5 md5 = MD5.Create();
             //加密
-            byte[] s = md5.ComputeHash(Encoding.UTF8.GetBytes(cl));
+            byte[] s = md5.ComputeHash(Encoding.UTF8.GetBytes(str));
             //循环遍历哈希数据的每个字节并格式化为十六进制字符串
             for (int i = 0; i < s.Length; i++)
             {

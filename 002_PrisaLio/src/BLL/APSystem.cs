@@ -64,8 +64,7 @@ namespace PrisaLio.BLL
 
         public static Hashtable View()
         {
-            Hashtable ht = new Hashtable();
-            ht = GetField("View");
+            Hashtable ht = GetField("View");
             if (ht.Count == 0)
             {
                 ht["Title"] = "ACS门禁管理系统";

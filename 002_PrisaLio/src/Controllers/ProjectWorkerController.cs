@@ -295,8 +295,8 @@ namespace PrisaLio.Controllers
                 string fileName, newfileName, filePath;
                 fileName = Path.GetFileName(file.FileName);
                 int fileSize = file.ContentLength;
-                string fileEx = System.IO.Path.GetExtension(fileName);
-                string fileNameWithoutExt = System.IO.Path.GetFileNameWithoutExtension(fileName);
+                string fileEx = Path.GetExtension(fileName);
+                string fileNameWithoutExt = Path.GetFileNameWithoutExtension(fileName);
                 int maxSize = 10240000;
                 string fileType = ".xls,.xlsx";
 
@@ -436,7 +436,7 @@ namespace PrisaLio.Controllers
                     ImpCache[i] = ht;
                 }
 
-                System.Threading.ThreadPool.QueueUserWorkItem(new WaitCallback(bLLProjectWorker.ImportEmployee), new ArrayList(ImpCache));
+                ThreadPool.QueueUserWorkItem(new WaitCallback(bLLProjectWorker.ImportEmployee), new ArrayList(ImpCache));
 
                 Response.Write(1);
             }

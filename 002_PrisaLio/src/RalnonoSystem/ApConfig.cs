@@ -66,7 +66,7 @@ namespace RalnonoSystem
             {
                 try
                 {
-                    Rec = (Hashtable)PrisaLio.APJson.Decode(v);
+                    Rec = (Hashtable)APJson.Decode(v);
                 }
                 catch (Exception)
                 {
@@ -95,7 +95,7 @@ namespace RalnonoSystem
         }
         public void SetUpdateCountLabelTime()
         {
-            System.Collections.Hashtable ht = new System.Collections.Hashtable();
+            Hashtable ht = new Hashtable();
             ht["time"] = System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
             SetField("UpdateCountLabel", ht);
         }
@@ -108,8 +108,7 @@ namespace RalnonoSystem
                 // and empty text is returned.
                 Hashtable s = (Hashtable)Rec[key];
                 if (s == null) return "";
-                key = APJson.Encode(s);
-                return key;
+                return APJson.Encode(s);
             }
             catch (System.Exception e)
             {
@@ -117,14 +116,14 @@ namespace RalnonoSystem
                 return "";
             }
         }
-        public static System.Collections.Hashtable ToHashtable(Object o)
+        public static Hashtable ToHashtable(Object o)
         {
             string str = GetStringValue(o, "");
             // A Hashtable's ToString is its type name, so this test passes Hashtables through as
             // they are; any other non-empty text is decoded as JSON.
-            if (str.Contains("Hashtable")) return (System.Collections.Hashtable)o;
-            else if (str == "") return new System.Collections.Hashtable();
-            else return (System.Collections.Hashtable)PrisaLio.APJson.Decode(str);
+            if (str.Contains("Hashtable")) return (Hashtable)o;
+            else if (str == "") return new Hashtable();
+            else return (Hashtable)APJson.Decode(str);
 
         }
         public static string GetStringValue(object value, string defstr)
@@ -144,12 +143,11 @@ namespace RalnonoSystem
             try
             {
                 if (Rec == null) return;
-                System.Collections.Hashtable s = ToHashtable(value);
                 Rec[key] = value;
-                string newValue = PrisaLio.APJson.Encode(Rec);
+                string newValue = APJson.Encode(Rec);
                 // The whole table is encoded again and written out, which replaces everything the
                 // file held before.
-                Write(FileName, PrisaLio.APJson.ConvertJsonString(newValue));
+                Write(FileName, APJson.ConvertJsonString(newValue));
             }
             catch (Exception e)
             {

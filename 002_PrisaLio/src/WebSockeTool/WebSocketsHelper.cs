@@ -56,7 +56,7 @@ namespace WebSockeTool
                 DisablePerformanceDataCollector = true
             };
 
-            websocketServer.NewSessionConnected += new SuperSocket.SocketBase.SessionHandler<SuperWebSocket.WebSocketSession>(NewSessionConnected);
+            websocketServer.NewSessionConnected += new SessionHandler<WebSocketSession>(NewSessionConnected);
             websocketServer.SessionClosed += new SessionHandler<WebSocketSession, CloseReason>(SessionClosed);
             websocketServer.NewMessageReceived += new SessionHandler<WebSocketSession, string>(NewMessageReceived);
             var serverConfig = new ServerConfig();
@@ -135,12 +135,7 @@ namespace WebSockeTool
         /// </summary>
         public string BuildStrToSend(string index, string cmd,  string value)
         {
-            Hashtable ht = new Hashtable();
-            ht["index"] = index;
-            ht["cmd"] = cmd;
-            ht["value"] = value;
-            string str = "{\"index\":" + JsonConvert.ToString(index) + ",\"cmd\":" + JsonConvert.ToString(cmd) + ",\"value\":" + JsonConvert.ToString(value) + "}";
-            return str;
+            return "{\"index\":" + JsonConvert.ToString(index) + ",\"cmd\":" + JsonConvert.ToString(cmd) + ",\"value\":" + JsonConvert.ToString(value) + "}";
         }
 
 

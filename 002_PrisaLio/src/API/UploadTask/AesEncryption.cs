@@ -149,14 +149,14 @@ namespace PrisaLio.API.UploadTask
         /// <returns></returns>
         public static byte[] GetKeyBySeed(string strKey, int nLen = 16)
         {
-            byte[] bKeyTest = System.Text.Encoding.UTF8.GetBytes(strKey);
+            byte[] keyBytes = System.Text.Encoding.UTF8.GetBytes(strKey);
             byte[] key = null;
 
             using (var sha1CryptoServiceProvider = new SHA1CryptoServiceProvider())
             {
                 using (var sha1CryptoServiceProvider1 = new SHA1CryptoServiceProvider())
                 {
-                    var bKeyHash = sha1CryptoServiceProvider1.ComputeHash(sha1CryptoServiceProvider.ComputeHash(bKeyTest));
+                    var bKeyHash = sha1CryptoServiceProvider1.ComputeHash(sha1CryptoServiceProvider.ComputeHash(keyBytes));
                     key = bKeyHash.Take(nLen).ToArray();
 
                 }
